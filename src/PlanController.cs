@@ -72,9 +72,9 @@ public class PlanController : MonoBehaviour
         if (string.IsNullOrEmpty(ChartMemo)) {
             ChartMemo = "Memo: " + DateTime.Now;
         }
-        // SINGLE_IS_ALONE runs in landscape with its own chart list; otherwise the host app is
+        // OneApp runs in landscape with its own chart list; otherwise the host app is
         // portrait until StartTheChart turns it to landscape.
-        if (UIController.TheUI.TheApplicationState != UIApplicationState.SINGLE_IS_ALONE) {
+        if (UIController.TheUI.TheApplicationState != UIController.ApplicationState.OneApp) {
             if (Application.platform == RuntimePlatform.Android) {
                 Invoke("ToHideSplash", 1);
             } else {
@@ -129,7 +129,7 @@ public class PlanController : MonoBehaviour
             // Back behaves as Quit only on the chart list when standalone; elsewhere it goes
             // through the save check.
             if (Input.GetKeyDown(KeyCode.Escape)) {
-                if (UIController.TheUI.TheApplicationState == UIApplicationState.SINGLE_IS_ALONE) {//如果是独立状态
+                if (UIController.TheUI.TheApplicationState == UIController.ApplicationState.OneApp) {//如果是独立状态
                     if (ChartPanel.activeSelf) {//如果当前是户型列表界面
                         Application.Quit();
                     } else {
@@ -147,12 +147,12 @@ public class PlanController : MonoBehaviour
         // An empty plan leaves without asking to save.
         if (AreasList.Count < 1) {
             //空户型主动退出程序时不要求保存
-            if (UIController.TheUI.TheApplicationState == UIApplicationState.SINGLE_IS_ALONE) {
+            if (UIController.TheUI.TheApplicationState == UIController.ApplicationState.OneApp) {
                 ChartListPanel.TheChartList.ToViewPage();
             } else {
                 if (Application.platform == RuntimePlatform.Android) {
                     // homeActivity is assigned only in ToHideSplash, which Start schedules on
-                    // Android when not in SINGLE_IS_ALONE.
+                    // Android when not in OneApp.
                     homeActivity.CallStatic("closeUnity");
                 } else if (Application.platform == RuntimePlatform.IPhonePlayer) {
                     Screen.orientation = ScreenOrientation.Portrait;
@@ -193,7 +193,7 @@ public class PlanController : MonoBehaviour
     }
 
     void SureToBack() {
-        if (UIController.TheUI.TheApplicationState == UIApplicationState.SINGLE_IS_ALONE) {
+        if (UIController.TheUI.TheApplicationState == UIController.ApplicationState.OneApp) {
             ChartListPanel.TheChartList.ToViewPage();
         } else {
             if (Application.platform == RuntimePlatform.Android) {
