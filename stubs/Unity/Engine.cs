@@ -120,6 +120,12 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+        public T[] GetComponents<T>()
+        {
+            List<T> r = new List<T>();
+            foreach (Component c in components) if (c is T t && !c.destroyed) r.Add(t);
+            return r.ToArray();
+        }
         public T GetComponentInChildren<T>()
         {
             object c = GetComponent(typeof(T));
@@ -211,8 +217,7 @@ namespace UnityEngine
             {
                 if (isEnabled == value) return;
                 isEnabled = value;
-                if (this is MonoBehaviour mb && go != null && go.activeInHierarchy && mb.awoken)
-                    Engine.Call(mb, value ? "OnEnable" : "OnDisable");
+                if (this is MonoBehaviour mb && go != null && go.activeInHierarchy && mb.awoken) Engine.SetEnabled(mb, value);
             }
         }
         public bool isActiveAndEnabled { get { return enabled && go.activeInHierarchy; } }
@@ -237,7 +242,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        internal bool awoken, started;
+        internal bool awoken, started, onEnabled;
         internal List<Coroutine> coroutines = new List<Coroutine>();
         internal List<Engine.Timer> timers = new List<Engine.Timer>();
 
@@ -330,7 +335,14 @@ namespace UnityEngine
                 behaviours.Add(mb);
                 Call(mb, "Awake");
             }
-            if (mb.enabled && mb.go.activeInHierarchy) Call(mb, "OnEnable");
+            if (mb.enabled && mb.go.activeInHierarchy) SetEnabled(mb, true);
+        }
+
+        internal static void SetEnabled(MonoBehaviour mb, bool on)
+        {
+            if (mb.onEnabled == on) return;
+            mb.onEnabled = on;
+            Call(mb, on ? "OnEnable" : "OnDisable");
         }
 
         internal static void Deactivate(GameObject g)
@@ -340,7 +352,7 @@ namespace UnityEngine
                     if (c is MonoBehaviour mb && mb.awoken)
                     {
                         mb.StopAll();
-                        if (mb.enabled) Call(mb, "OnDisable");
+                        SetEnabled(mb, false);
                     }
         }
 

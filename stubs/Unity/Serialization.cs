@@ -14,7 +14,7 @@ namespace UnityEngine
 {
     static class Fields
     {
-        static readonly HashSet<string> bookkeeping = new HashSet<string> { "parentT", "children", "awoken", "started", "coroutines", "timers" };
+        static readonly HashSet<string> bookkeeping = new HashSet<string> { "parentT", "children", "awoken", "started", "onEnabled", "coroutines", "timers" };
         static readonly Assembly engine = typeof(Object).Assembly;
 
         internal static bool Serializable(Type t)
