@@ -60,6 +60,7 @@ public class Player
     /// <summary>Plays a scene as Unity's editor plays the one it has open.</summary>
     public void Load(string scene)
     {
+        Engine.Clear();
         Engine.BeginScene();
         Engine.Scenes[scene]();
         Engine.EndScene();
@@ -279,6 +280,7 @@ public class Player
             else if (c is UIInput i) what.Add("input \"" + i.value + "\"");
             else if (c is UIToggle g) what.Add(g.value ? "on" : "off");
             else if (c is TextMesh m) what.Add("text \"" + m.text + "\"");
+            else if (c is UISprite sp && (sp.spriteName != string.Empty || sp.color.ToString() != Color.white.ToString())) what.Add("sprite \"" + sp.spriteName + "\" " + sp.color);
             else if (c is LineRenderer r)
             {
                 List<string> pts = new List<string>();

@@ -159,6 +159,7 @@ public class TheArea : MonoBehaviour
             tm.transform.localPosition = new Vector3(scaleInfos[i].centerpoint.x, 2f, scaleInfos[i].centerpoint.y);
             tm.text = scaleInfos[i].length.ToString();
             tm.gameObject.AddComponent<BoxCollider>();
+            UIEventListener.Get(tm.gameObject).onClick = OnClick;
             tm.transform.parent = sw.transform;
         }
     }

@@ -294,6 +294,16 @@ namespace UnityEngine
         /// <summary>While a scene is built, Awake waits until EndScene, as Unity wakes a loaded scene at once.</summary>
         internal static bool building;
 
+        /// <summary>Unloads every object, kept ones too, as a new run of the player starts empty.</summary>
+        public static void Clear()
+        {
+            foreach (GameObject root in roots.ToArray()) root.DestroyNow();
+            keptRoots.Clear();
+            destroyQueue.Clear();
+            behaviours.Clear();
+            pendingScene = null;
+        }
+
         public static void BeginScene() { building = true; }
         public static void EndScene()
         {
