@@ -276,7 +276,7 @@ public class Player
         List<string> what = new List<string>();
         foreach (Component c in t.gameObject.GetComponents<Component>())
         {
-            if (c is UILabel l) what.Add("label \"" + l.text + "\"");
+            if (c is UILabel l) what.Add("label \"" + l.text.Replace("\n", "\\n") + "\"");
             else if (c is UIInput i) what.Add("input \"" + i.value + "\"");
             else if (c is UIToggle g) what.Add(g.value ? "on" : "off");
             else if (c is TextMesh m) what.Add("text \"" + m.text + "\"");

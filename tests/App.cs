@@ -18,14 +18,20 @@ public static class App
     public static string Url;
     public const string User = "tester", Password = "secret";
 
-    public static string StartServer(params string[] extra)
+    public const string LatestVersion = "2.0.0";
+    public static readonly string UpdateFile = Path.Combine(Path.GetTempPath(), "player-tests-update.apk");
+
+    public static string StartServer()
     {
         if (server != null) return Url;
+        File.WriteAllBytes(UpdateFile, new byte[] { 80, 75, 3, 4, 1, 2, 3 });
         int port = FreePort();
+        // The server's build output, beside the tests' own or under an --artifacts-path.
         string dll = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "stubs", "Server", "bin", "Debug", "net10.0", "Server.dll");
+        if (!File.Exists(dll)) dll = Path.Combine(AppContext.BaseDirectory, "..", "..", "Server", "debug", "Server.dll");
         ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
         foreach (string a in new[] { dll, "--port", port.ToString(), "--user", User, "--password", Password }) info.ArgumentList.Add(a);
-        foreach (string a in extra) info.ArgumentList.Add(a);
+        foreach (string a in new[] { "--latest-version", LatestVersion, "--update-file", UpdateFile }) info.ArgumentList.Add(a);
         server = Process.Start(info);
         while (!server.StandardOutput.ReadLine().StartsWith("listening")) { }
         new System.Threading.Thread(() => { while (server.StandardOutput.ReadLine() != null) { } }) { IsBackground = true }.Start();
