@@ -93,7 +93,10 @@ Dictionary<string, object?> Upgrade(string version)
     return R.Ok("发现新版本", "最新版本 " + opt.LatestText + "，当前版本 " + version, data);
 }
 
-await app.StartAsync();
+try { await app.StartAsync(); }
+catch (IOException e) { Console.Error.WriteLine($"cannot listen on 127.0.0.1:{opt.Port}: {e.Message}"); return 1; }
+if (opt.User != null) Console.WriteLine($"sign-in account: {opt.User} -> userId {opt.UserId}");
+if (opt.Latest != null) Console.WriteLine($"update offer: version {opt.LatestText} at http://127.0.0.1:{opt.Port}{opt.UpdatePath}");
 Console.WriteLine($"listening on http://127.0.0.1:{opt.Port}/");
 Console.Out.Flush();
 await app.WaitForShutdownAsync();
@@ -181,7 +184,8 @@ class Store
         lock (gate)
         {
             if (!charts.TryGetValue(chartId, out var c))
-                return R.Fail(404, "读取失败", "户型不存在（" + chartId + "）");
+                // data {} so a client that reads data.originalDataZip even on failure (WebService.getChart does) finds an empty Chart.
+                return R.Fail(404, "读取失败", "户型不存在（" + chartId + "）", new Dictionary<string, string>());
             var data = new Dictionary<string, object>
             {
                 ["chartId"] = c.F["chartId"], ["name"] = c.F["name"], ["memo"] = c.F["memo"],

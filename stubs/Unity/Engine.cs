@@ -230,6 +230,7 @@ namespace UnityEngine
         internal bool done;
         internal object waitFor;
         internal float waitUntil;
+        internal int frame;
     }
 
     public class YieldInstruction { }
@@ -406,6 +407,8 @@ namespace UnityEngine
 
         internal static void Advance(Coroutine c)
         {
+            // A coroutine resumes at most once a frame, so yielding null waits for the next one.
+            c.frame = Time.frameCount;
             while (!c.done)
             {
                 IEnumerator e = c.stack.Peek();
@@ -459,7 +462,7 @@ namespace UnityEngine
                     Call(mb, t.method);
                 }
                 foreach (Coroutine c in mb.coroutines.ToArray())
-                    if (!c.done && !Waiting(c)) Advance(c);
+                    if (!c.done && c.frame != Time.frameCount && !Waiting(c)) Advance(c);
             }
             Input.EndFrame();
             foreach (Object o in destroyQueue.ToArray()) Guard(() => DestroyImmediateIfAlive(o));

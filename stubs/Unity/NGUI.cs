@@ -242,7 +242,6 @@ public static class NGUITools
 {
     public static bool Save(string fileName, byte[] bytes)
     {
-        Directory.CreateDirectory(Application.persistentDataPath);
         File.WriteAllBytes(Path.Combine(Application.persistentDataPath, fileName), bytes);
         return true;
     }

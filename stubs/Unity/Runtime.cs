@@ -67,7 +67,13 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-        public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "unity-player-data");
+        static string dataPath = Path.Combine(Path.GetTempPath(), "unity-player-data");
+        /// <summary>The app's data folder, which exists whenever it is asked for, as on a device.</summary>
+        public static string persistentDataPath
+        {
+            get { Directory.CreateDirectory(dataPath); return dataPath; }
+            set { dataPath = value; }
+        }
         public static string version = "1.0.0";
         public static int targetFrameRate = -1;
         public static bool runInBackground;
@@ -317,6 +323,9 @@ namespace UnityEngine
             Debug.Log("Java: new " + className + "(" + string.Join(", ", args) + ")");
         }
 
+        /// <summary>An object a Java call hands back.</summary>
+        AndroidJavaObject(string className) { this.className = className; }
+
         public void Call(string method, params object[] args) { Debug.Log("Java: " + className + "." + method + "(" + string.Join(", ", args) + ")"); }
         public T Call<T>(string method, params object[] args) { Call(method, args); return Default<T>(method); }
         public void CallStatic(string method, params object[] args) { Debug.Log("Java: " + className + "." + method + "(" + string.Join(", ", args) + ")"); }
@@ -326,6 +335,7 @@ namespace UnityEngine
         T Default<T>(string member)
         {
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(className + "." + member);
+
             if (typeof(T) == typeof(string)) return (T)(object)member;
             return default(T);
         }
