@@ -249,6 +249,8 @@ public static class Scenes
         {
             UIToggle row = Toggle("Chart", list.transform, 1);
             Make<UITexture>("Icon", row.transform);
+            // A click on a row lights up Edit and Delete, as the scene's row button does.
+            UIEventListener.Get(row.gameObject).onClick = g => list.SetValue();
             list.ChartLists.Add(row.gameObject);
             list.ChartNames.Add(row.transform.FindChild("Name").GetComponent<UILabel>());
         }

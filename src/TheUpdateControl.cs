@@ -64,7 +64,7 @@ public class TheUpdateControl : MonoBehaviour
         {
             for (int i = 0; i < Mes.Count; i++)
             {
-                if (Mes[i]["data"].ToString() == "{}")
+                if (Mes[i]["data"].ToJson() == "{}")
                 {
                     TheUpdataUI.SetActive(false);
                     TheAuthentication.TheControl.LoadMainScene();
