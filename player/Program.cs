@@ -201,13 +201,16 @@ public class Player
     {
         Camera cam = InputController.TheInput.WorldCamera;
         UICamera.selectedObject = InputController.TheInput.TheUI;
-        Vector2 last = cam.WorldToScreenPoint(points[0]);
+        // The finger moves on the screen: the points are placed where they are when it goes down,
+        // so a view that pans or zooms under it does not move it.
+        List<Vector3> screen = points.Select(cam.WorldToScreenPoint).ToList();
+        Vector2 last = screen[0];
         Input.SetTouches(new UnityEngine.Touch { position = last, phase = TouchPhase.Began });
         yield return null;
         for (int i = 1; i < points.Count; i++)
             for (int s = 1; s <= 5; s++)
             {
-                Vector2 p = cam.WorldToScreenPoint(Vector3.Lerp(points[i - 1], points[i], s / 5f));
+                Vector2 p = Vector3.Lerp(screen[i - 1], screen[i], s / 5f);
                 Input.SetTouches(new UnityEngine.Touch { position = p, deltaPosition = p - last, phase = TouchPhase.Moved });
                 last = p;
                 yield return null;

@@ -154,9 +154,8 @@ public class Calculator : MonoBehaviour {
 
         }
         else {
-            // points_r becomes the same list object as points_s and points_g, so the Add also
-            // grows points_g. The counts that getWallInfo compares are then equal.
-            points_r = points_s;
+            // A copy, so points_g keeps the count before the split and getWallInfo sees one.
+            points_r = new List<Vector2>(points_s);
             points_r.Add(touch);
         }
         point_new_g = points_r;
@@ -719,13 +718,13 @@ public class Calculator : MonoBehaviour {
             if (bef_k == shuxian)
                 _tempfinally_1.y = bef_b;
             else
-                _tempfinally_1.y = bef_k * opp_k + bef_b;
+                _tempfinally_1.y = bef_k * point_filix.x + bef_b;
         }
         else if (opp_k == shuxian) {
             if (bef_b == shuxian)
                 _tempfinally_1.x = bef_k;
             else
-                _tempfinally_1.x = (opp_b - bef_b) / bef_k;
+                _tempfinally_1.x = (point_filix.y - bef_b) / bef_k;
             _tempfinally_1.y = point_filix.y;
         }
         else {
@@ -750,13 +749,13 @@ public class Calculator : MonoBehaviour {
             if (opp_two_k == shuxian)
                 _tempfinally_2.y = opp_two_b;
             else
-                _tempfinally_2.y = opp_two_k * opp_k + opp_two_b;
+                _tempfinally_2.y = opp_two_k * point_filix.x + opp_two_b;
         }
         else if (opp_k == shuxian) {
             if (opp_two_b == shuxian)
                 _tempfinally_2.x = opp_two_k;
             else
-                _tempfinally_2.x = (opp_b - opp_two_b) / opp_two_k;
+                _tempfinally_2.x = (point_filix.y - opp_two_b) / opp_two_k;
             _tempfinally_2.y = point_filix.y;
         }
         else {
