@@ -157,7 +157,8 @@ public class TheArea : MonoBehaviour
             // middle.
             tm.transform.localEulerAngles = new Vector3(90, scaleInfos[i].roration-270, 90);
             tm.transform.localPosition = new Vector3(scaleInfos[i].centerpoint.x, 2f, scaleInfos[i].centerpoint.y);
-            tm.text = scaleInfos[i].length.ToString();
+            // Seven digits, as Unity's runtime prints a float: 2.2, not 2.1999998.
+            tm.text = scaleInfos[i].length.ToString("G7");
             tm.gameObject.AddComponent<BoxCollider>();
             UIEventListener.Get(tm.gameObject).onClick = OnClick;
             tm.transform.parent = sw.transform;
