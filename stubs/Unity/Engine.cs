@@ -37,7 +37,6 @@ namespace UnityEngine
         {
             if (o) Engine.destroyQueue.Add(o);
         }
-        public static void Destroy(Object o, float t) { Destroy(o); }
         public static void DestroyImmediate(Object o) { if (o) o.DestroyNow(); }
         internal virtual void DestroyNow() { destroyed = true; }
 
@@ -55,7 +54,6 @@ namespace UnityEngine
                         if (t.IsInstanceOfType(c) && c) return c;
             return null;
         }
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
         public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
         public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent); }
@@ -187,7 +185,6 @@ namespace UnityEngine
         internal GameObject go;
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go.transform; } }
-        public string tag = "Untagged";
 
         internal void SetNameOnly(string n) { base.name = n; }
         public override string name { get { return go != null ? go.name : base.name; } set { if (go != null) go.name = value; else base.name = value; } }
@@ -220,7 +217,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb && go != null && go.activeInHierarchy && mb.awoken) Engine.SetEnabled(mb, value);
             }
         }
-        public bool isActiveAndEnabled { get { return enabled && go.activeInHierarchy; } }
     }
 
     public class Coroutine
@@ -268,7 +264,6 @@ namespace UnityEngine
             Engine.Advance(c);
             return c;
         }
-        public void StopAllCoroutines() { StopAll(); }
         internal void StopAll() { foreach (Coroutine c in coroutines) c.done = true; coroutines.Clear(); }
     }
 
@@ -511,7 +506,6 @@ namespace UnityEngine
         public Quaternion localRotation { get { return lr; } set { lr = value; } }
         public Vector3 localScale { get { return ls; } set { ls = value; } }
         public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
         public Vector3 lossyScale { get { return parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls); } }
         public Quaternion rotation
@@ -534,11 +528,8 @@ namespace UnityEngine
         }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         public void Rotate(Vector3 euler) { lr = lr * Quaternion.Euler(euler); }
-        public void Translate(Vector3 v) { position = position + rotation * v; }
 
         /// <summary>Setting the parent keeps the world position and rotation, as Unity's does.</summary>
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
@@ -581,7 +572,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public int GetSiblingIndex() { return parentT == null ? Engine.roots.IndexOf(go) : parentT.children.IndexOf(this); }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
     }
 }
@@ -591,7 +581,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.LoadScene(sceneName); }
-        public static void LoadScene(string sceneName) { Engine.LoadScene(sceneName); }
     }
 }
 

@@ -16,7 +16,6 @@ public class UIWidget : UIRect
     public Color color = Color.white;
     public int width = 100;
     public int height = 100;
-    public int depth;
 
     public override float alpha { get { return color.a; } set { color.a = value; } }
 }
@@ -59,22 +58,15 @@ public class UIToggle : MonoBehaviour
     static List<UIToggle> all = new List<UIToggle>();
     public int group;
     public bool optionCanBeNone;
-    public bool startsActive;
     bool state;
-    bool initialised;
 
-    void Awake()
-    {
-        all.Add(this);
-        if (!initialised) { initialised = true; state = startsActive; }
-    }
+    public UIToggle() { all.Add(this); }
 
     public bool value
     {
-        get { return initialised ? state : startsActive; }
+        get { return state; }
         set
         {
-            if (!initialised) { initialised = true; state = startsActive; }
             if (!value && !optionCanBeNone && group != 0 && state) return;
             state = value;
             if (value && group != 0)
@@ -104,7 +96,6 @@ public class UIButtonColor : MonoBehaviour
 
 public class UIButton : UIButtonColor
 {
-    public bool isEnabled { get { return enabled && state != State.Disabled; } }
 }
 
 public class UICamera : MonoBehaviour

@@ -14,9 +14,8 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; private set; }
-        public static float deltaTime { get; private set; }
         public static int frameCount { get; private set; }
-        internal static void Advance(float dt) { deltaTime = dt; time += dt; frameCount++; }
+        internal static void Advance(float dt) { time += dt; frameCount++; }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -29,7 +28,7 @@ namespace UnityEngine
         public TouchPhase phase;
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119 }
+    public enum KeyCode { None = 0, Escape = 27, A = 97 }
 
     /// <summary>Input as the host sets it: touches for this frame, keys pressed this frame, the scroll wheel.</summary>
     public static class Input
@@ -157,7 +156,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material sharedMaterial;
-        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
         public Material[] sharedMaterials { get { return new[] { sharedMaterial }; } set { sharedMaterial = value.Length > 0 ? value[0] : null; } }
     }
 
@@ -174,7 +172,6 @@ namespace UnityEngine
             get { return points.Length; }
             set { Array.Resize(ref points, value); }
         }
-        public int positionCount { get { return numPositions; } set { numPositions = value; } }
         public void SetPosition(int i, Vector3 p) { points[i] = p; }
         public Vector3 GetPosition(int i) { return points[i]; }
         public void SetPositions(Vector3[] p) { for (int i = 0; i < p.Length && i < points.Length; i++) points[i] = p[i]; }
@@ -185,7 +182,6 @@ namespace UnityEngine
         public string text = string.Empty;
         public int fontSize;
         public float characterSize = 1f;
-        public Color color = Color.white;
     }
 
     public class Collider : Component
@@ -195,7 +191,6 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 size = Vector3.one;
     }
 
     public static class Physics
@@ -207,7 +202,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
         public RenderTexture targetTexture;
 
         float Aspect()
@@ -240,7 +234,7 @@ namespace UnityEngine
         public void Render() { }
     }
 
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
+    public enum RenderTextureFormat { ARGB32 = 0 }
 
     public class Texture : Object
     {
@@ -277,12 +271,11 @@ namespace UnityEngine
 
         public void Apply() { }
 
-        public byte[] EncodeToJPG() { return EncodeToJPG(75); }
-        public byte[] EncodeToJPG(int quality)
+        public byte[] EncodeToJPG()
         {
             using (MemoryStream ms = new MemoryStream())
             {
-                new StbImageWriteSharp.ImageWriter().WriteJpg(pixels, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms, quality);
+                new StbImageWriteSharp.ImageWriter().WriteJpg(pixels, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms, 75);
                 return ms.ToArray();
             }
         }
@@ -363,7 +356,6 @@ namespace UnityEngine
 
         Task task;
         volatile float received;
-        public string url { get; private set; }
         public bool isDone { get { return task.IsCompleted; } }
         public float progress { get { return isDone ? 1f : received; } }
         public string error { get; private set; }
@@ -374,7 +366,6 @@ namespace UnityEngine
         public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             task = Run(Map(url), form);
         }
 
