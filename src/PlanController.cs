@@ -607,6 +607,8 @@ public class PlanController : MonoBehaviour
     /// </summary>
     public void ResetView() {
         float newSize, newScale;
+        // First, so the total-area label below shows this plan's total.
+        RefreshAreaSum();
         if (AreasList.Count<1) {
             newSize = 8;
             newScale = newSize / 6;
@@ -657,6 +659,5 @@ public class PlanController : MonoBehaviour
         // Both tweens take 0.2 s; the delayed captures (0.35 s) run after they have finished.
         TweenPosition.Begin(InputController.TheInput.WorldCamera.gameObject, 0.2f, Vector3.up*3);
         TweenOrthoSize.Begin(InputController.TheInput.WorldCamera.gameObject, 0.2f, newSize);
-        RefreshAreaSum();
     }
 }

@@ -14,6 +14,7 @@ public class PlanJobTests
         p.Do("send UI/Survey ChoosEnd");
         Assert.Single(PlanController.ThePlan.AreasList);
         Assert.Equal("主卧", PlanController.ThePlan.AreasList[0].AreaNameMesh.text);
+        Assert.Equal("总面积：10.24㎡", App.Get<TextMesh>("World/TotalArea").text);
         p.Do("send World/Plan SavePlne");
         p.Do("wait 1");
         Assert.Equal("保存成功", App.Notice().Split('|')[0]);
