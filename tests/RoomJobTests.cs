@@ -181,7 +181,9 @@ public class RoomJobTests : IDisposable
     {
         Player p = Rangefinder();
         p.Do("send UI ToConnectDevice");
-        p.Do("wait 12");
+        // The state is polled every 5 s and each poll that finds the device asks again; the answer
+        // is given midway between two polls, so no new question resets it before it is read.
+        p.Do("wait 5");
         Assert.Equal("发现测距仪", Asked());
         Reading(p, "3");
         Assert.Equal("0", App.Text("UI/Survey/Measure/Count"));
