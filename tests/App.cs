@@ -67,5 +67,18 @@ public static class App
 
     public static T Get<T>(string path) { return Player.Find(path).GetComponent<T>(); }
     public static string Text(string path) { return Get<UILabel>(path).text; }
+    public static bool Active(string path) { return Player.Find(path).activeInHierarchy; }
+    public static string Asked() { return Active("UI/Ask/Panel") ? Text("UI/Ask/Panel/Title") : null; }
+
+    /// <summary>What the scripts and stand-ins log while the action runs.</summary>
+    public static string Log(Action run)
+    {
+        TextWriter was = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try { run(); } finally { Console.SetOut(was); }
+        return log.ToString().Replace("\r", "");
+    }
+
     public static string Notice() { return NoticePanel.TheNoticeP.OffsetPanel.gameObject.activeSelf ? NoticePanel.TheNoticeP.NoticeTitle.text + "|" + NoticePanel.TheNoticeP.NoticeText.text : null; }
 }

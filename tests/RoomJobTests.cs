@@ -38,19 +38,7 @@ public class RoomJobTests : IDisposable
     }
 
     static TheArea Area(int i = 0) { return PlanController.ThePlan.AreasList[i]; }
-    static bool Active(string path) { return Player.Find(path).activeInHierarchy; }
     static string Mesh(string path) { return App.Get<TextMesh>(path).text; }
-    static string Asked() { return AskPanel.TheAskP.OffsetPanel.gameObject.activeSelf ? AskPanel.TheAskP.AskTitle.text : null; }
-
-    /// <summary>What Debug.Log writes to the console while the action runs.</summary>
-    static string Logged(Action a)
-    {
-        StringWriter log = new StringWriter();
-        TextWriter old = Console.Out;
-        Console.SetOut(log);
-        try { a(); } finally { Console.SetOut(old); }
-        return log.ToString().Replace("\r", "");
-    }
 
     /// <summary>A survey started with the rangefinder; connected after the confirmation if asked.</summary>
     Player Rangefinder(bool connect = true)
@@ -61,7 +49,7 @@ public class RoomJobTests : IDisposable
         p.Do("wait 7");
         if (connect)
         {
-            Assert.Equal("发现测距仪", Asked());
+            Assert.Equal("发现测距仪", App.Asked());
             p.Do("send UI/Ask ChooseYes");
             p.Do("wait 6");
         }
@@ -88,16 +76,16 @@ public class RoomJobTests : IDisposable
     {
         Player p = Plan();
         p.Do("send UI/Style OnClickStyle Rectangle");
-        Assert.False(Active("UI/Style"));
+        Assert.False(App.Active("UI/Style"));
         Assert.Equal("4.84㎡", App.Text("UI/Survey/Outlines/Outline[0]/Size"));
         AreaRender preview = App.Get<AreaRender>("World/Previews/Preview[0]");
         Assert.Equal(1.3f, preview.RenderCam.orthographicSize, 3);
         Assert.Same(preview.TheTexture, App.Get<UITexture>("UI/Survey/Outlines/Outline[0]/Picture").mainTexture);
-        Assert.True(Active("UI/Survey/Function"));
+        Assert.True(App.Active("UI/Survey/Function"));
         p.Do("toggle UI/Survey/Function/Name[2]");
         p.Do("send UI/Survey ChoosEnd");
         p.Do("wait 0.5");
-        Assert.False(Active("UI/Survey"));
+        Assert.False(App.Active("UI/Survey"));
         Assert.Single(PlanController.ThePlan.AreasList);
         Assert.Equal("次卧", Area().AreaNameMesh.text);
         Assert.Equal("4.84㎡", Area().AreaSizeMesh.text);
@@ -109,7 +97,7 @@ public class RoomJobTests : IDisposable
     {
         Player p = Plan();
         p.Do("send UI/Survey ToStartAreaByHand 1,2,3");
-        Assert.False(Active("UI/Survey/Function"));
+        Assert.False(App.Active("UI/Survey/Function"));
         p.Do("send UI/Survey ChoosEnd");
         Assert.Empty(PlanController.ThePlan.AreasList);
     }
@@ -119,7 +107,7 @@ public class RoomJobTests : IDisposable
     {
         Player p = Rangefinder();
         Assert.Equal(UIController.TheUI.BTEnable, App.Get<UISprite>("UI/MainMenu/BTState").color);
-        string said = Logged(() => { Reading(p, "3.5"); p.Do("wait 2"); });
+        string said = App.Log(() => { Reading(p, "3.5"); p.Do("wait 2"); });
         Assert.Contains("Audio: 3\nAudio: dot\nAudio: 5\n", said);
         Assert.Equal("第1条", App.Text("UI/Survey/Measure/Count"));
         Assert.Equal("3.5米", App.Text("UI/Survey/Measure/Last"));
@@ -136,7 +124,7 @@ public class RoomJobTests : IDisposable
         p.Do("send UI/Survey ToChartArea");
         p.Do("send UI/Survey ToChooseName");
         p.Do("send UI/Survey BackToChooseArea");
-        Assert.True(Active("UI/Survey/Outlines"));
+        Assert.True(App.Active("UI/Survey/Outlines"));
         p.Do("send UI/Survey ToChooseName");
         p.Do("toggle UI/Survey/Function/Name[5]");
         p.Do("send UI/Survey ChoosEnd");
@@ -169,7 +157,7 @@ public class RoomJobTests : IDisposable
         {
             Player p = Rangefinder(false);
             p.Do("wait 6");
-            Assert.Null(Asked());
+            Assert.Null(App.Asked());
             Assert.Equal("蓝牙未连接|请开启手机蓝牙和测距仪", App.Notice());
             Assert.Equal(UIController.TheUI.BTDiable, App.Get<UISprite>("UI/MainMenu/BTState").color);
         }
@@ -184,7 +172,7 @@ public class RoomJobTests : IDisposable
         // The state is polled every 5 s and each poll that finds the device asks again; the answer
         // is given midway between two polls, so no new question resets it before it is read.
         p.Do("wait 5");
-        Assert.Equal("发现测距仪", Asked());
+        Assert.Equal("发现测距仪", App.Asked());
         Reading(p, "3");
         Assert.Equal("0", App.Text("UI/Survey/Measure/Count"));
         p.Do("send UI/Ask ChooseYes");
@@ -198,14 +186,14 @@ public class RoomJobTests : IDisposable
     {
         Player p = Rangefinder();
         p.Do("send UI/Survey ToEndSurvey");
-        Assert.Equal("取消测量", Asked());
+        Assert.Equal("取消测量", App.Asked());
         p.Do("send UI/Ask ChooseNo");
         p.Do("wait 0.5");
-        Assert.True(Active("UI/Survey"));
+        Assert.True(App.Active("UI/Survey"));
         p.Do("send UI/Survey ToEndSurvey");
         p.Do("send UI/Ask ChooseYes");
         p.Do("wait 0.5");
-        Assert.False(Active("UI/Survey"));
+        Assert.False(App.Active("UI/Survey"));
         Reading(p, "3");
         Assert.Empty(App.Get<SurveyArea>("UI/Survey").SurveyLines);
     }
@@ -229,7 +217,7 @@ public class RoomJobTests : IDisposable
         Assert.Equal(deep, Area(1).MaxX() - Area(1).MinX(), 3);
         Assert.Equal(wide, Area(1).MaxY() - Area(1).MinY(), 3);
         p.Do("send UI/AreaMenu DeleteArea");
-        Assert.Equal("删除", Asked());
+        Assert.Equal("删除", App.Asked());
         p.Do("send UI/Ask ChooseYes");
         p.Do("wait 0.5");
         Assert.Single(PlanController.ThePlan.AreasList);
@@ -240,7 +228,7 @@ public class RoomJobTests : IDisposable
         p.Do("send UI/AreaMenu SureToResetAreaName");
         p.Do("wait 0.5");
         Assert.Equal("书房", Area(1).AreaNameMesh.text);
-        Assert.False(Active("UI/AreaName"));
+        Assert.False(App.Active("UI/AreaName"));
     }
 
     [Fact]
@@ -263,7 +251,7 @@ public class RoomJobTests : IDisposable
         Player p = Room();
         p.Do("send UI/AreaMenu ToEditArea");
         p.Do("wait 0.5");
-        Assert.True(Active("UI/EditArea/Undo"));
+        Assert.True(App.Active("UI/EditArea/Undo"));
         p.Do("send UI/EditArea SetCross");
         Assert.True(Area().AreaWalls[0].IsCross);
         p.Do("send UI/Revoke ToRevoke");
@@ -290,13 +278,13 @@ public class RoomJobTests : IDisposable
     {
         Player p = Room();
         p.Do("send UI/DirectionPanel ViewThisPanel");
-        Assert.True(Active("UI/DirectionPanel"));
+        Assert.True(App.Active("UI/DirectionPanel"));
         p.Do("send UI/DirectionPanel SetDirectin E");
         p.Do("wait 0.6");
         Assert.Equal(90f, Player.Find("UI/DirectionPanel/Compass").transform.localEulerAngles.z, 1);
         p.Do("send UI/DirectionPanel ChooseEnd");
         p.Do("wait 0.5");
-        Assert.False(Active("UI/DirectionPanel"));
+        Assert.False(App.Active("UI/DirectionPanel"));
         Assert.Equal("东", App.Text("UI/MainMenu/Direction"));
         Assert.Equal("东", Mesh("World/Compass/Direction"));
     }
@@ -323,7 +311,7 @@ public class RoomJobTests : IDisposable
         Assert.Equal("4200", Mesh("World/PlanSizes/Lines/UpTexts1"));
         p.Do("send UI/AreaMenu ToEditArea");
         p.Do("wait 0.5");
-        Assert.False(Active("World/PlanSizes/Lines"));
+        Assert.False(App.Active("World/PlanSizes/Lines"));
         Assert.Equal("3200", Mesh("World/AreaSizes/Lines/UpTotal"));
         Assert.Equal("2200", Mesh("World/AreaSizes/Lines/LeftTotal"));
     }
@@ -335,7 +323,7 @@ public class RoomJobTests : IDisposable
         p.Do("send UI/AreaMenu DeleteArea");
         p.Do("send UI/Ask ChooseYes");
         p.Do("wait 0.5");
-        Assert.False(Active("World/PlanSizes/Lines"));
+        Assert.False(App.Active("World/PlanSizes/Lines"));
     }
 
     [Fact]
@@ -360,7 +348,7 @@ public class RoomJobTests : IDisposable
         Assert.Equal("2.2", Mesh("World/Plan/EgArea(Clone)/ScaleWall[1]/Length"));
         p.Do("send World/Plan/EgArea(Clone)/ScaleWall[1]/Length OnClick");
         p.Do("wait 0.3");
-        Assert.True(Active("UI/WallWidth/Panel"));
+        Assert.True(App.Active("UI/WallWidth/Panel"));
         Assert.Equal("2.2", App.Get<UIInput>("UI/WallWidth/Panel/Input").value);
     }
 
@@ -368,7 +356,7 @@ public class RoomJobTests : IDisposable
     public void StartingARoomIsReportedToAnalytics()
     {
         Player p = null;
-        string log = Logged(() => { p = App.Open(); p.Do("send UI/Survey ToStart"); });
+        string log = App.Log(() => { p = App.Open(); p.Do("send UI/Survey ToStart"); });
         Assert.Contains("Bugly: init", log);
         Assert.Contains("Umeng: event NewRoom", log);
         Assert.Equal("10.24㎡", App.Text("UI/Survey/Outlines/Outline[0]/Size"));

@@ -100,7 +100,7 @@ namespace UnityEngine
         public static void LogException(Exception e)
         {
             string at = e.StackTrace == null ? string.Empty : e.StackTrace.Split('\n')[0].Trim();
-            Console.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + " " + at + (Environment.GetEnvironmentVariable("FULLSTACK") != null ? e.StackTrace : ""));
+            Console.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + " " + at);
         }
     }
 
