@@ -162,6 +162,10 @@ public class Player
             case "show":
                 Show(rest.Length > 0 ? Find(rest) : null);
                 break;
+            case "pause":
+            case "resume":
+                Engine.Broadcast("OnApplicationPause", words[0] == "pause");
+                break;
             case "measure":
                 BluetoothLEHardwareInterface.Measure(Number(rest));
                 break;

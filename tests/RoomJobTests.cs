@@ -356,10 +356,16 @@ public class RoomJobTests : IDisposable
     public void StartingARoomIsReportedToAnalytics()
     {
         Player p = null;
-        string log = App.Log(() => { p = App.Open(); p.Do("send UI/Survey ToStart"); });
+        string log = App.Log(() => { p = App.Open(platform: RuntimePlatform.Android); p.Do("send UI/Survey ToStart"); });
         Assert.Contains("Bugly: init", log);
+        Assert.Contains("Umeng: resume", log);
         Assert.Contains("Umeng: event NewRoom", log);
         Assert.Equal("10.24㎡", App.Text("UI/Survey/Outlines/Outline[0]/Size"));
+        Assert.Equal("Umeng: pause\n", App.Log(() => p.Do("pause")));
+        Assert.Equal("Umeng: resume\n", App.Log(() => p.Do("resume")));
+        p.Do("send World/Plan BackToMain");
+        p.Do("wait 1");
+        Assert.Contains("Umeng: kill process", App.Log(() => p.Do("key Escape")));
     }
 
     [Fact]

@@ -298,6 +298,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             behaviours.Clear();
             pendingScene = null;
+            Application.isQuitting = false;
         }
 
         public static void BeginScene() { building = true; }
@@ -340,6 +341,7 @@ namespace UnityEngine
                 mb.awoken = true;
                 behaviours.Add(mb);
                 Call(mb, "Awake");
+                CallByName(mb, "OnApplicationPause", false);
             }
             if (mb.enabled && mb.go.activeInHierarchy) SetEnabled(mb, true);
         }
@@ -463,6 +465,13 @@ namespace UnityEngine
             foreach (Object o in destroyQueue.ToArray()) Guard(() => DestroyImmediateIfAlive(o));
             destroyQueue.Clear();
             if (pendingScene != null) LoadNow();
+        }
+
+        /// <summary>Sends a message to every live script, as Unity sends the application's pause and quit.</summary>
+        public static void Broadcast(string method, object value)
+        {
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+                if (!mb.destroyed) CallByName(mb, method, value);
         }
 
         static void DestroyImmediateIfAlive(Object o) { if (o) o.DestroyNow(); }

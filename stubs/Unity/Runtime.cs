@@ -76,8 +76,14 @@ namespace UnityEngine
         public static string version = "1.0.0";
         public static int targetFrameRate = -1;
         public static bool runInBackground;
-        public static bool isQuitting { get; private set; }
-        public static void Quit() { isQuitting = true; Debug.Log("Application.Quit"); }
+        public static bool isQuitting { get; internal set; }
+        /// <summary>The first call sends OnApplicationQuit to every live script, as Unity does before it quits.</summary>
+        public static void Quit()
+        {
+            if (!isQuitting) Engine.Broadcast("OnApplicationQuit", null);
+            isQuitting = true;
+            Debug.Log("Application.Quit");
+        }
     }
 
     public static class SystemInfo
