@@ -63,6 +63,7 @@ public static class Scenes
         UIToggle t = Make<UIToggle>(name, parent);
         t.group = group;
         t.gameObject.AddComponent<BoxCollider>();
+        t.gameObject.AddComponent<SetToggle>();
         Label("Name", t.transform, text);
         return t;
     }

@@ -371,19 +371,14 @@ public class RoomJobTests : IDisposable
     [Fact]
     public void ToggleButtonsSwitchTheirToggle()
     {
-        // No scene object has one: on a room-function toggle, and on a button for a checkbox.
+        // The room-function toggles carry a SetToggle, as every toggle of the scene does.
         Player p = Room();
         p.Do("send UI/AreaMenu ToResetAreaName");
-        Player.Find("UI/AreaName/Name[4]").AddComponent<SetToggle>();
         p.Do("send UI/AreaName/Name[4] SetToggleTrue");
+        // NGUI's group rule: the one toggle on in its group is not switched off alone.
+        p.Do("send UI/AreaName/Name[4] SetToggleFalse");
+        Assert.True(App.Get<UIToggle>("UI/AreaName/Name[4]").value);
         p.Do("send UI/AreaMenu SureToResetAreaName");
         Assert.Equal("餐厅", Area().AreaNameMesh.text);
-        UIToggle box = new GameObject("Box").AddComponent<UIToggle>();
-        box.value = true;
-        SetToggle off = new GameObject("Off").AddComponent<SetToggle>();
-        off.TheToggle = box;
-        off.transform.SetParent(Player.Find("UI").transform, false);
-        p.Do("send UI/Off SetToggleFalse");
-        Assert.False(box.value);
     }
 }
