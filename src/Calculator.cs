@@ -1200,10 +1200,10 @@ public class Calculator : MonoBehaviour {
             float ns_y = walls[i].StartPoint.GetV2LocPos().y;//开始点y
             float ne_x = walls[i].EndPoint.GetV2LocPos().x;//终止点x
             float ne_y = walls[i].EndPoint.GetV2LocPos().y;//结束点y
-            // This is half the difference of the absolute coordinates. For example, ns_x=1 and
-            // ne_x=5 give ch_x=2, so the centre is at x=3.
-            float ch_x = (System.Math.Abs(System.Math.Abs(ns_x)-System.Math.Abs(ne_x))/2);
-            float ch_y = (System.Math.Abs(System.Math.Abs(ns_y) - System.Math.Abs(ne_y)) / 2);
+            // This is half the distance between the ends. For example, ns_x=-1 and
+            // ne_x=5 give ch_x=3, so the centre is at x=2.
+            float ch_x = (System.Math.Abs(ns_x - ne_x) / 2);
+            float ch_y = (System.Math.Abs(ns_y - ne_y) / 2);
             a.length = Vector2.Distance(walls[i].StartPoint.GetV2LocPos(), walls[i].EndPoint.GetV2LocPos());
             if (ns_x == ne_x) {//垂直线
                 a.roration = 90;

@@ -153,6 +153,7 @@ public class TheArea : MonoBehaviour
             //设置文本
             TextMesh tm = GameObject.Instantiate(PlanController.ThePlan.ScaleText);
             tm.name = "Length";
+            tm.transform.parent = sw.transform;
             // Text lies flat and turns with the ruler angle, drawn at height 2 over the ruler's
             // middle.
             tm.transform.localEulerAngles = new Vector3(90, scaleInfos[i].roration-270, 90);
@@ -161,7 +162,6 @@ public class TheArea : MonoBehaviour
             tm.text = scaleInfos[i].length.ToString("G7");
             tm.gameObject.AddComponent<BoxCollider>();
             UIEventListener.Get(tm.gameObject).onClick = OnClick;
-            tm.transform.parent = sw.transform;
         }
     }
 

@@ -342,14 +342,23 @@ public class RoomJobTests : IDisposable
     [Fact]
     public void ClickingARulerLengthOpensTheWallWidthPanelWithThatLength()
     {
-        Player p = Room("4,2,4,2");
+        Player p = Room("4.2,3.4,4.2,3.4");
         p.Do("send World/Plan/EgArea(Clone) DrawScale");
-        Assert.Equal("4.2", Mesh("World/Plan/EgArea(Clone)/ScaleWall[0]/Length"));
-        Assert.Equal("2.2", Mesh("World/Plan/EgArea(Clone)/ScaleWall[1]/Length"));
+        Assert.Equal("4.4", Mesh("World/Plan/EgArea(Clone)/ScaleWall[0]/Length"));
+        Assert.Equal("3.6", Mesh("World/Plan/EgArea(Clone)/ScaleWall[1]/Length"));
+        for (int i = 0; i < 4; i++)
+        {
+            // Each label lies at the middle of its ruler.
+            Transform ruler = Player.Find("World/Plan/EgArea(Clone)/ScaleWall[" + i + "]").transform;
+            Vector3 middle = (ruler.FindChild("StartPoint").position + ruler.FindChild("EndPoint").position) / 2;
+            Vector3 label = ruler.FindChild("Length").position;
+            Assert.Equal(middle.x, label.x, 3);
+            Assert.Equal(middle.z, label.z, 3);
+        }
         p.Do("send World/Plan/EgArea(Clone)/ScaleWall[1]/Length OnClick");
         p.Do("wait 0.3");
         Assert.True(App.Active("UI/WallWidth/Panel"));
-        Assert.Equal("2.2", App.Get<UIInput>("UI/WallWidth/Panel/Input").value);
+        Assert.Equal("3.6", App.Get<UIInput>("UI/WallWidth/Panel/Input").value);
     }
 
     [Fact]
