@@ -573,10 +573,12 @@ public class PlanController : MonoBehaviour
             ChartMemo = downResult.data.memo;
             // The direction is read from the originalData field.
             SetPlanDirection(downResult.data.originalData);
-            // The loaded text becomes the baseline, so an unedited loaded plan counts as saved.
+            // What the loaded plan serialises to once its view is reset becomes the baseline, so an
+            // unedited loaded plan counts as saved.
             SavedPlanData = downResult.data.currentData;
             PlanSL.BuildAreaFromJson(SavedPlanData, this);
             ResetView();
+            SavedPlanData = PlanSL.ToSavePlan(this);
             return true;
         }
     }
