@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -317,9 +318,9 @@ public class BluetoothManager : MonoBehaviour
                 //2s interval
                 if (_lastMeasureTime.AddSeconds(2).CompareTo(now) == -1)
                 {
-                    // double.Parse uses the current culture, and the result is rounded to 2
-                    // decimals with halves away from zero, e.g. 1.235 becomes 1.24.
-                    handlerOfBtValue((float)Math.Round(double.Parse(aa), 2, MidpointRounding.AwayFromZero));
+                    // The device sends a dot decimal, read whatever the phone's culture; the result is
+                    // rounded to 2 decimals with halves away from zero, e.g. 1.235 becomes 1.24.
+                    handlerOfBtValue((float)Math.Round(double.Parse(aa, CultureInfo.InvariantCulture), 2, MidpointRounding.AwayFromZero));
                     _lastMeasureTime = now;
                 }
             }
@@ -364,10 +365,8 @@ public class BluetoothManager : MonoBehaviour
                     handlerOfBtStatus(_state, message);
                     break;
                 case States.Subscribe:
-                    // Here the handler gets the empty message, because the text is assigned only
-                    // after the call.
-                    handlerOfBtStatus(_state, message);
                     message = "已订阅";
+                    handlerOfBtStatus(_state, message);
                     break;
                 case States.Unsubscribe:
                     message = "蓝牙未连接|请开启手机蓝牙和测距仪";

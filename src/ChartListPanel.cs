@@ -85,29 +85,30 @@ public class ChartListPanel : MonoBehaviour
         RefreshList();
     }
 
-    public void RefreshList()
+    public bool RefreshList()
     {
         if (!CanControl)
-            return;
-        NowPageCharts = WebService.getCharts(PlanController.ThePlan.UserId, NowPage+string.Empty, PageSize+string.Empty);
+            return false;
+        GetChartsResult TheCharts = WebService.getCharts(PlanController.ThePlan.UserId, NowPage+string.Empty, PageSize+string.Empty);
 
 
         // Failure messages may hold "title|body"; with a separator they are shown as two parts,
         // otherwise the whole text is shown as is.
-        if (!NowPageCharts.succeed)
+        if (!TheCharts.succeed)
         {
-            string[] data = NowPageCharts.msg.Split('|');
+            string[] data = TheCharts.msg.Split('|');
             if (data.Length > 1)
             {
                 NoticePanel.TheNoticeP.StartToNotice(data[0], data[1]);
             }
             else
             {
-                NoticePanel.TheNoticeP.StartToNotice(NowPageCharts.msg);
+                NoticePanel.TheNoticeP.StartToNotice(TheCharts.msg);
             }
-            // On failure the rows and page buttons keep whatever they showed before this call.
-            return;
+            // On failure the rows, page buttons and NowPageCharts keep what they held before this call.
+            return false;
         }
+        NowPageCharts = TheCharts;
 
         string[] name;
         string tempname = string.Empty;
@@ -187,6 +188,7 @@ public class ChartListPanel : MonoBehaviour
             NextPageButton.SetActive(false);
             PageView.text = 1 + "/" + 1;
         }
+        return true;
     }
 
     public void ViewLastPage()
@@ -196,7 +198,8 @@ public class ChartListPanel : MonoBehaviour
         if (NowPage > 1)
         {
             NowPage--;
-            RefreshList();
+            if (!RefreshList())
+                NowPage++;
         }
     }
 
@@ -207,7 +210,8 @@ public class ChartListPanel : MonoBehaviour
         if (NowPage < TotlePage)
         {
             NowPage++;
-            RefreshList();
+            if (!RefreshList())
+                NowPage--;
         }
     }
 
@@ -305,9 +309,9 @@ public class ChartListPanel : MonoBehaviour
         {
             WWW TheW = new WWW(Url + imgurl + Style);
             yield return TheW;
-            // If the download is not done, the shared placeholder texture TheImge is shown
+            // If the download failed, the shared placeholder texture TheImge is shown
             // instead.
-            if (TheW.isDone)
+            if (string.IsNullOrEmpty(TheW.error))
             {
                 TheImge.gameObject.SetActive(false);
                 Pic.mainTexture = TheW.texture;

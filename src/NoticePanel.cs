@@ -23,6 +23,7 @@ public class NoticePanel : MonoBehaviour
     {
         NoticeTitle.text = string.Empty;
         NoticeText.text = TheNoticeText;
+        CancelInvoke("SetActiveF");
         OffsetPanel.gameObject.SetActive(true);
         TweenAlpha.Begin(OffsetPanel.gameObject, 0.2f, 1f);
     }
@@ -31,6 +32,7 @@ public class NoticePanel : MonoBehaviour
     {
         NoticeTitle.text = TheNoticeTitle;
         NoticeText.text = TheNoticeText;
+        CancelInvoke("SetActiveF");
         OffsetPanel.gameObject.SetActive(true);
         TweenAlpha.Begin(OffsetPanel.gameObject, 0.2f, 1f);
     }

@@ -248,9 +248,9 @@ public class SurveyArea : MonoBehaviour
             SurveyLines.Add(_t);
             l[i] = _t;
         }
-        // _firstLineTime is not set on this path, so the first-step time uploaded from here is
-        // measured from whatever value _firstLineTime already holds.
+        // All lengths arrive at once here, so the first step starts when they do.
         _lengthData = data;
+        _firstLineTime = DateTime.Now;
         _generateStartTime = DateTime.Now;
         ArrayList wallList = DataManager.TheData.TheLineAreas(l);
         _generateEndTime = DateTime.Now;
@@ -490,10 +490,9 @@ public class SurveyArea : MonoBehaviour
 
         if (CanUse)
         {
-            // The usable state passes State.Disabled and the unusable state passes State.Normal.
             // What the button actually accepts is decided by the collider and the colours set
             // here.
-            BackButton.SetState(UIButtonColor.State.Disabled, true);
+            BackButton.SetState(UIButtonColor.State.Normal, true);
             BackButtonCollider.enabled = true;
             BackButtongBg.color = Color.white;
             BackButtonIcon.color = IconCanUseColor;
@@ -501,7 +500,7 @@ public class SurveyArea : MonoBehaviour
         }
         else
         {
-            BackButton.SetState(UIButtonColor.State.Normal, true);
+            BackButton.SetState(UIButtonColor.State.Disabled, true);
             BackButtonCollider.enabled = false;
             BackButtongBg.color = BgNotUseColor;
             BackButtonIcon.color = IconNotUseColor;

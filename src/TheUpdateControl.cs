@@ -49,6 +49,7 @@ public class TheUpdateControl : MonoBehaviour
         if (getData.error != null)
         {
             TheUpdataUI.SetActive(false);
+            TheAuthentication.TheControl.LoadMainScene();
         }
         else
         {
@@ -132,7 +133,7 @@ public class TheUpdateControl : MonoBehaviour
     //计算时间戳
     public string Timestamp()
     {
-        int TT = DateTime.Now.Second * 1000;
+        long TT = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
         return TT.ToString();
     }
 
@@ -141,9 +142,15 @@ public class TheUpdateControl : MonoBehaviour
         IsDown = true;
         Thewww = new WWW(url);
         yield return Thewww;
-        if (Thewww.isDone)
+        if (Thewww.error == null)
         {
             WriteBytes(Thewww.bytes);
+        }
+        else
+        {
+            IsDown = false;
+            TheUpdataUI.SetActive(false);
+            TheAuthentication.TheControl.LoadMainScene();
         }
 
     }

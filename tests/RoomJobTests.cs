@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
@@ -111,6 +112,13 @@ public class RoomJobTests : IDisposable
         Assert.Contains("Audio: 3\nAudio: dot\nAudio: 5\n", said);
         Assert.Equal("第1条", App.Text("UI/Survey/Measure/Count"));
         Assert.Equal("3.5米", App.Text("UI/Survey/Measure/Last"));
+        p.Do("send UI/Survey DeleteLastLine");
+        // The device's dot decimal on a phone whose culture writes a comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Reading(p, "2.25"); }
+        finally { CultureInfo.CurrentCulture = culture; }
+        Assert.Equal(2.25f, App.Get<SurveyArea>("UI/Survey").SurveyLines[0]);
         p.Do("send UI/Survey DeleteLastLine");
         Assert.Equal("0", App.Text("UI/Survey/Measure/Count"));
         foreach (string m in new[] { "3", "3", "3" }) Reading(p, m);
