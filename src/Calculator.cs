@@ -773,6 +773,12 @@ public class Calculator : MonoBehaviour {
                 _tempfinally_2.y = opp_two_k * _tempfinally_2.x + opp_two_b;
             }
         }
+        // _tempfinally_1 is the corner at I_0, which is the point at posindex_two when that end was passed second.
+        if (points[posindex_two] == I_0) {
+            Vector2 _swap = _tempfinally_1;
+            _tempfinally_1 = _tempfinally_2;
+            _tempfinally_2 = _swap;
+        }
         // Only the two indices of the moved wall are replaced; all other points keep their order.
         // The count is therefore unchanged, which getWallInfo relies on when it compares points_g
         // and point_new_g.
@@ -836,6 +842,9 @@ public class Calculator : MonoBehaviour {
                         if (list_copy[i].startpoint.x == walls_new[j].StartPoint.GetV2Pos().x && list_copy[i].startpoint.y == walls_new[j].StartPoint.GetV2Pos().y
                             || list_copy[i].endpoint.x == walls_new[j].EndPoint.GetV2Pos().x && list_copy[i].endpoint.y == walls_new[j].EndPoint.GetV2Pos().y) {
                             list_copy.RemoveAt(i);
+                            // The next copy now stands at i; it is checked against every new wall.
+                            i--;
+                            break;
                         }
                     }
                 }
@@ -923,8 +932,7 @@ public class Calculator : MonoBehaviour {
         float k = (p2.y - p1.y) / (p2.x - p1.x);
         float b = p1.y - k * p1.x;
         float result = k * point.x + b;
-        // The absolute values are compared, so a point at -y is accepted wherever +y would be.
-        if (System.Math.Abs(System.Math.Abs(point.y) - System.Math.Abs(result)) < 0.010f)
+        if (System.Math.Abs(point.y - result) < 0.010f)
             return true;
         else return false;
     }
@@ -1067,7 +1075,7 @@ public class Calculator : MonoBehaviour {
                     list_points.Add(one);
                 }
             }
-            else if (System.Math.Abs(((two.y - one.y) / (two.x - two.x)) - kx) < 0.00001) {
+            else if (System.Math.Abs(((two.y - one.y) / (two.x - one.x)) - kx) < 0.00001) {
                 list_points.Add(one);
             }
         }

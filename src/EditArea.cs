@@ -551,7 +551,7 @@ public class EditArea : MonoBehaviour
         {
             WidthInput.value = DataManager.TheData.GoodFloat(Mathf.Abs(TargWall.RoundLong));
         }
-        else if (TargWall.IsCross)
+        else if (TargWall && TargWall.IsCross)
         {
             NoticePanel.TheNoticeP.StartToNotice("无法设定宽度", "抱歉，过道无法设定宽度。");
             return;
@@ -591,7 +591,8 @@ public class EditArea : MonoBehaviour
 
     public void SureToSetWidth()
     {
-        if (string.IsNullOrEmpty(WidthInput.value))
+        float TheWidth;
+        if (!float.TryParse(WidthInput.value, out TheWidth))
         {
             if (TargWall && TargWall.RoundLong != 0)
             {
@@ -604,7 +605,7 @@ public class EditArea : MonoBehaviour
             return;
         }
 
-        // Accepted range is 0.1 to 10 m; text that is not a number makes float.Parse throw.
+        // Accepted range is 0.1 to 10 m; text that is not a number got the notice above.
         if (float.Parse(WidthInput.value) < 0.1f || float.Parse(WidthInput.value) > 10f)
         {
             if (TargWall && TargWall.RoundLong != 0)
@@ -618,7 +619,7 @@ public class EditArea : MonoBehaviour
             return;
         }
 
-        float TheWidth = float.Parse(WidthInput.value);
+        TheWidth = float.Parse(WidthInput.value);
 
         // A door or window is capped to its wall's length minus one wall thickness, then moved
         // along the wall so it stays inside both ends by half a wall thickness.

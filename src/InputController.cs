@@ -150,9 +150,10 @@ public class InputController : MonoBehaviour
             }
             if(LastFrameTouchCount==1&&Input.touchCount!=1){
 
-                // A release counts as a tap when it lasts under 0.5 s and moves under 10 pixels. A
-                // tap selects the room under the finger, or clears the selection if there is none.
-                if(Time.time-StartTouchTime<0.5f&&Vector2.Distance((Vector2)LastTouchPos,StartTouchPos)<10){
+                // A release of every finger counts as a tap when it lasts under 0.5 s and moves under
+                // 10 pixels; a second finger starts a pinch. A tap selects the room under the finger,
+                // or clears the selection if there is none.
+                if(Input.touchCount==0&&Time.time-StartTouchTime<0.5f&&Vector2.Distance((Vector2)LastTouchPos,StartTouchPos)<10){
                     TheArea TA=FindTouchTarget(WorldCamera.ScreenToWorldPoint(new Vector3(LastTouchPos.x,LastTouchPos.y,WorldCamera.transform.position.y)));
                     if(TA){
                         UIController.TheUI.TheAreaM.AddTarg(TA);
@@ -268,9 +269,9 @@ public class InputController : MonoBehaviour
             }
             if(LastFrameTouchCount==1&&Input.touchCount!=1){
                 
-                // A tap in room editing picks a door or window first. In range-finder mode, if
-                // nothing is hit, it tries to pick a wall.
-                if(Time.time-StartTouchTime<0.5f&&Vector2.Distance((Vector2)LastTouchPos,StartTouchPos)<10){
+                // A tap in room editing, every finger lifted, picks a door or window first. In
+                // range-finder mode, if nothing is hit, it tries to pick a wall.
+                if(Input.touchCount==0&&Time.time-StartTouchTime<0.5f&&Vector2.Distance((Vector2)LastTouchPos,StartTouchPos)<10){
                     Vector3 InputPos=WorldCamera.ScreenToWorldPoint(new Vector3(LastTouchPos.x,LastTouchPos.y,WorldCamera.transform.position.y));
                     TheArea TA=UIController.TheUI.TheEditA.TargArea;
                     LineRenderer LR;
@@ -467,7 +468,8 @@ public class InputController : MonoBehaviour
     /// <summary>
     /// Data is split on '|'. Field 0 is the passage flag and field 1 is the curve length, where "0"
     /// means a straight wall. Each later field is an object record split on ';'. Fields that a
-    /// record leaves out keep their value from the previous record in the loop.
+    /// record leaves out keep their value from the previous record in the loop; the line points
+    /// are each record's own.
     /// </summary>
     void AnayleInfo(string Data,TheWall Wall){
         string[] SplitData;
@@ -493,6 +495,7 @@ public class InputController : MonoBehaviour
             //0 墙体类型.1 墙体位置.2 墙体朝向.3 墙体开关类型.4 宽度.5.门垫脚石开始位置.6门垫脚石结束位置
                SplitInfo=SplitData[i].Split(';');
                Type=SplitInfo[0];
+               PosList = new List<Vector3>();
                if(SplitInfo.Length >= 2)
                {
                 SplitPos=SplitInfo[1].Split(',');

@@ -443,7 +443,7 @@ public class TheWall : MonoBehaviour
 			// 1 and width 0.2 give 0.8.
 			if (Mathf.Abs(TheRenderer.GetPosition(0).z - TheRenderer.GetPosition(1).z) < DoorWidth + PlanController.ThePlan.WallWidth)
 			{
-				DoorWidth = Mathf.Abs(TheRenderer.GetPosition(0).z - TheRenderer.GetPosition(1).z - PlanController.ThePlan.WallWidth);
+				DoorWidth = Mathf.Abs(TheRenderer.GetPosition(0).z - TheRenderer.GetPosition(1).z) - PlanController.ThePlan.WallWidth;
 			}
 		}
 		else if (Mathf.Abs(TheRenderer.GetPosition(0).z - TheRenderer.GetPosition(1).z) < 0.01F)
@@ -452,7 +452,7 @@ public class TheWall : MonoBehaviour
 			DoorRot = new Vector3(90, 90, 0);
 			if (Mathf.Abs(TheRenderer.GetPosition(0).x - TheRenderer.GetPosition(1).x) < DoorWidth + PlanController.ThePlan.WallWidth)
 			{
-				DoorWidth = Mathf.Abs(TheRenderer.GetPosition(0).x - TheRenderer.GetPosition(1).x - PlanController.ThePlan.WallWidth);
+				DoorWidth = Mathf.Abs(TheRenderer.GetPosition(0).x - TheRenderer.GetPosition(1).x) - PlanController.ThePlan.WallWidth;
 			}
 		}
 		AddDoor1(DoorPos, DoorWidth, DoorRot);
@@ -532,7 +532,7 @@ public class TheWall : MonoBehaviour
 			// Same fit rule as the door, with 0.7 as the default window width.
 			if (Mathf.Abs(TheRenderer.GetPosition(0).z - TheRenderer.GetPosition(1).z) < Wind0Width + PlanController.ThePlan.WallWidth)
 			{
-				Wind0Width = Mathf.Abs(TheRenderer.GetPosition(0).z - TheRenderer.GetPosition(1).z - PlanController.ThePlan.WallWidth);
+				Wind0Width = Mathf.Abs(TheRenderer.GetPosition(0).z - TheRenderer.GetPosition(1).z) - PlanController.ThePlan.WallWidth;
 			}
 		}
 		else if (Mathf.Abs(TheRenderer.GetPosition(0).z - TheRenderer.GetPosition(1).z) < 0.01F)
@@ -541,7 +541,7 @@ public class TheWall : MonoBehaviour
 			Wind0Rot = new Vector3(90, 90, 0);
 			if (Mathf.Abs(TheRenderer.GetPosition(0).x - TheRenderer.GetPosition(1).x) < Wind0Width + PlanController.ThePlan.WallWidth)
 			{
-				Wind0Width = Mathf.Abs(TheRenderer.GetPosition(0).x - TheRenderer.GetPosition(1).x - PlanController.ThePlan.WallWidth);
+				Wind0Width = Mathf.Abs(TheRenderer.GetPosition(0).x - TheRenderer.GetPosition(1).x) - PlanController.ThePlan.WallWidth;
 			}
 		}
 		AddWindow0(Wind0Pos, Wind0Width, Wind0Rot);

@@ -449,6 +449,8 @@ public class PlanController : MonoBehaviour
                 } else {
                     SureToBack();
                 }
+            } else {
+                NoticePanel.TheNoticeP.StartToNotice(sentResult.msg);
             }
             // Reset so a later manual save shows its result notice again.
             Can = false;

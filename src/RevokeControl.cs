@@ -170,33 +170,34 @@ public class RevokeControl : MonoBehaviour {
         List<Vector3> Line = new List<Vector3>();
         string[] TheValue;
 
-        // Only entries with more than three fields describe a door or window. Later fields are
-        // optional and read only when present.
-        if (TheData.Length > 3) { 
-            TypeName = TheData[3];
-            TheValue = TheData[4].Split(',');
+        // Only entries with more than three fields describe a door or window, seven fields each
+        // from field 3. Later fields are optional and read only when present.
+        for (int o = 3; TheData.Length > o; o += 7) { 
+            TypeName = TheData[o];
+            TheValue = TheData[o + 1].Split(',');
             TypePoint = new Vector3(float.Parse(TheValue[0]),float.Parse(TheValue[1]),float.Parse(TheValue[2]));
+            Line = new List<Vector3>();
 
-            if (TheData.Length >= 6)
+            if (TheData.Length >= o + 3)
             {
-                MatName = TheData[5];
+                MatName = TheData[o + 2];
             }
-            if (TheData.Length >= 7)
+            if (TheData.Length >= o + 4)
             {
-                SubName = TheData[6];
+                SubName = TheData[o + 3];
             }
-            if (TheData.Length >= 8)
+            if (TheData.Length >= o + 5)
             {
-                RotationY = float.Parse(TheData[7]);
+                RotationY = float.Parse(TheData[o + 4]);
             }
 
-            if (TheData.Length >= 9)
+            if (TheData.Length >= o + 6)
             {
-                Line.Add(new Vector3(float.Parse(TheData[8].Split(',')[0]), float.Parse(TheData[8].Split(',')[1]), float.Parse(TheData[8].Split(',')[2])));
+                Line.Add(new Vector3(float.Parse(TheData[o + 5].Split(',')[0]), float.Parse(TheData[o + 5].Split(',')[1]), float.Parse(TheData[o + 5].Split(',')[2])));
             }
-            if (TheData.Length >= 10)
+            if (TheData.Length >= o + 7)
             {
-                Line.Add(new Vector3(float.Parse(TheData[9].Split(',')[0]), float.Parse(TheData[9].Split(',')[1]), float.Parse(TheData[9].Split(',')[2])));
+                Line.Add(new Vector3(float.Parse(TheData[o + 6].Split(',')[0]), float.Parse(TheData[o + 6].Split(',')[1]), float.Parse(TheData[o + 6].Split(',')[2])));
             }
             // Unrecognised type names restore nothing.
             switch (TypeName)

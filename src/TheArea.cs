@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -76,9 +77,11 @@ public class TheArea : MonoBehaviour
 	public void Revoke(List<Vector2> TheDatas, string TheName, float AreaSize)
     {
 		UIController.TheUI.TheEditA.RestThingMenu();
-        // Children are removed from last to first so the indices stay valid while destroying.
+        // Children are removed from last to first so the indices stay valid while destroying. The
+        // name and size texts stay, as registered for turning the view, and are written anew.
         for (int i = this.transform.childCount - 1; i>-1; i--)
         {
+           if (!this.transform.GetChild(i).name.Contains("Text"))
            DestroyImmediate(this.transform.GetChild(i).gameObject);
         }
         IsChange = true;
@@ -213,7 +216,7 @@ public class TheArea : MonoBehaviour
 			// Codes are read as x,y pairs; an odd count of values makes the last pair read past
 			// the array end.
 			for (int i = 0; i < TheCS.Length; i += 2) {
-				LocalPoints.Add(new Vector2(float.Parse(TheCS[i]), float.Parse(TheCS[i + 1])));
+				LocalPoints.Add(new Vector2(float.Parse(TheCS[i], CultureInfo.InvariantCulture), float.Parse(TheCS[i + 1], CultureInfo.InvariantCulture)));
 			}
 		}
 	}

@@ -7,13 +7,14 @@ public class CoreTests
     [Fact]
     public void FourEqualWallsGiveOneSquareAndThreeWallsOfUnequalLengthsNone()
     {
-        ArrayList shapes = new SC.ChartGenerator().getPoints(new float[] { 3, 3, 3, 3 });
+        SC.ChartGenerator generator = new SC.ChartGenerator();
+        ArrayList shapes = generator.getPoints(new float[] { 3, 3, 3, 3 });
         Assert.Single(shapes);
         ArrayList square = (ArrayList)shapes[0];
         // Four corners and the trailing area point.
         Assert.Equal(5, square.Count);
         Assert.Equal(9f, Mathf.Abs(((SC.Point)square[4]).x), 3);
-        Assert.Empty(new SC.ChartGenerator().getPoints(new float[] { 1, 2, 3 }));
+        Assert.Empty(generator.getPoints(new float[] { 1, 2, 3 }));
     }
 
     [Fact]

@@ -115,6 +115,21 @@ public class EditJobTests
         Do(p, "send UI/Ask ChooseYes");
         Assert.Empty(Area.AreaWalls[3].ThingsList);
         Assert.DoesNotContain(p.Lines(Area.gameObject), l => l.Contains("Door0"));
+        // Nothing is chosen now: the width panel opens with nothing to read.
+        Assert.DoesNotContain("Exception", App.Log(() => Do(p, "send UI/EditArea ToViewSetWidth")));
+    }
+
+    [Fact]
+    public void ADoorOrWindowOnAShortWallIsTheWallLessAWallWidth()
+    {
+        Player p = App.Open();
+        p.Do("send UI/ChartList CreatChart");
+        Do(p, "send UI/Survey ToStartAreaByHand 3,0.6,3,0.6", "send UI/Survey ChoosEnd", "send UI/AreaMenu ToEditArea");
+        // The top wall runs from x -0.4 to 0.4.
+        Do(p, "touch 0,1.6", "send UI/EditArea AddDoor1ToWall");
+        Assert.Equal(0.6f, Thing(1, "Door1").widthMultiplier, 3);
+        Do(p, "send UI/EditArea DeleteThing", "send UI/Ask ChooseYes", "touch 0,1.6", "send UI/EditArea AddWindow0ToWall");
+        Assert.Equal(0.6f, Thing(1, "Window0").widthMultiplier, 3);
     }
 
     [Fact]
@@ -139,6 +154,7 @@ public class EditJobTests
     {
         // Square, a slanted right-hand neighbour, a slanted wall itself, the closing wall.
         Assert.Equal("(0,0) (0,2) (4,2) (4,0)", S(Calculator.GetOneLine(V(0, 0, 0, 4, 4, 4, 4, 0), new Vector2(0, 4), new Vector2(4, 4), new Vector2(1, 2))));
+        Assert.Equal("(0,0) (0,2) (4,2) (4,0)", S(Calculator.GetOneLine(V(0, 0, 0, 4, 4, 4, 4, 0), new Vector2(4, 4), new Vector2(0, 4), new Vector2(1, 2))));
         Assert.Equal("(0,0) (0,2) (5,2) (6,0)", S(Calculator.GetOneLine(V(0, 0, 0, 4, 4, 4, 6, 0), new Vector2(0, 4), new Vector2(4, 4), new Vector2(1, 2))));
         Assert.Equal("(0,0) (0,4) (4.5,4) (6.5,0)", S(Calculator.GetOneLine(V(0, 0, 0, 4, 4, 4, 6, 0), new Vector2(4, 4), new Vector2(6, 0), new Vector2(5, 3))));
         Assert.Equal("(0,-1) (0,4) (2,4) (4,4) (4,-1)", S(Calculator.GetOneLine(V(0, 0, 0, 4, 2, 4, 4, 4, 4, 0), new Vector2(4, 0), new Vector2(0, 0), new Vector2(1, -1))));
@@ -154,11 +170,13 @@ public class EditJobTests
         Do(p, "touch 0,1.6", "send UI/EditArea SetCross");
         Do(p, "touch -1.6,0", "send UI/EditArea SetRoundWall");
         Do(p, "touch 0,-1.6", "send UI/EditArea AddDoor0ToWall", "send UI/EditArea NoTargThing");
+        Do(p, "touch 0.9,-1.6", "send UI/EditArea AddWindow0ToWall", "send UI/EditArea NoTargThing");
         Do(p, "touch 1.6,0 2.6,0 2.6,0");
         Assert.Equal("(-1.53,1.6) (2.53,1.6)", Wall(1));
         Assert.Equal(41, Area.AreaWalls[0].TheRenderer.numPositions);
-        // The door keeps its share of the wall's length: the middle.
+        // The door and the window keep their share of the wall's length, the middle, and their own lines.
         Assert.Equal("(0.5,-1.7) (0.5,-0.9)", Line(Thing(3, "Door0")));
+        Assert.Equal("(0.5,-1.7) (0.5,-1.5)", Line(Thing(3, "Window0")));
     }
 
     [Fact]

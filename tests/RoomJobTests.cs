@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using UnityEngine;
@@ -260,12 +261,15 @@ public class RoomJobTests : IDisposable
         p.Do("send UI/AreaMenu ToEditArea");
         p.Do("wait 0.5");
         Assert.True(App.Active("UI/EditArea/Undo"));
+        // A door and a window on the bottom wall, then the left wall marked an aisle.
+        foreach (string c in new[] { "touch 0,-1.6", "send UI/EditArea AddDoor0ToWall", "send UI/EditArea NoTargThing", "touch 0.9,-1.6", "send UI/EditArea AddWindow0ToWall", "send UI/EditArea NoTargThing", "touch -1.6,0" }) { p.Do(c); p.Do("wait 0.3"); }
         p.Do("send UI/EditArea SetCross");
         Assert.True(Area().AreaWalls[0].IsCross);
         p.Do("send UI/Revoke ToRevoke");
         p.Do("wait 0.5");
         Assert.False(Area().AreaWalls[0].IsCross);
         Assert.Equal("10.24㎡", Area().AreaSizeMesh.text);
+        Assert.Equal(new[] { "Door0", "Window0" }, Area().AreaWalls[3].ThingsList.Select(t => t.name));
     }
 
     [Fact]

@@ -231,8 +231,9 @@ namespace SC
 		private ArrayList calc(float[] lengths)
 		{
 			ArrayList list = new ArrayList();
-			// Fills vectors with every accepted turn sequence, first turn left, then first turn
-			// right.
+			// Fills vectors with every accepted turn sequence of these lengths, first turn left, then
+			// first turn right.
+			vectors.Clear();
 			gen("l", lengths);
 			gen("r", lengths);
 			for (int i = 0; i < vectors.Count; i++)
