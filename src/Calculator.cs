@@ -773,7 +773,8 @@ public class Calculator : MonoBehaviour {
                 _tempfinally_2.y = opp_two_k * _tempfinally_2.x + opp_two_b;
             }
         }
-        // _tempfinally_1 is the corner at I_0, which is the point at posindex_two when that end was passed second.
+        // _tempfinally_1 is the corner at I_0, which is the point at posindex_two when that end was
+        // passed second.
         if (points[posindex_two] == I_0) {
             Vector2 _swap = _tempfinally_1;
             _tempfinally_1 = _tempfinally_2;

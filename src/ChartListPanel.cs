@@ -105,7 +105,8 @@ public class ChartListPanel : MonoBehaviour
             {
                 NoticePanel.TheNoticeP.StartToNotice(TheCharts.msg);
             }
-            // On failure the rows, page buttons and NowPageCharts keep what they held before this call.
+            // On failure the rows, page buttons and NowPageCharts keep what they held before this
+            // call.
             return false;
         }
         NowPageCharts = TheCharts;
