@@ -1198,13 +1198,13 @@ public class Calculator : MonoBehaviour {
     /// 得到门窗信息
     /// </summary>
     /// <param name="walls"></param>
-    public static List<TheWallInfo2> GetRules(List<TheWall> walls) {
-        List<TheWallInfo2> res = new List<TheWallInfo2>();
+    public static List<TheWallRuleInfo> GetRules(List<TheWall> walls) {
+        List<TheWallRuleInfo> res = new List<TheWallRuleInfo>();
         // The start, end and centre are pushed 0.25 along +x for vertical walls, or +y for
         // horizontal ones, away from the wall line.
         float horizon = 0.25f;
         for (int i = 0; i < walls.Count; i++) {
-            TheWallInfo2 a = new TheWallInfo2();
+            TheWallRuleInfo a = new TheWallRuleInfo();
             float ns_x = walls[i].StartPoint.GetV2LocPos().x;//开始点x
             float ns_y = walls[i].StartPoint.GetV2LocPos().y;//开始点y
             float ne_x = walls[i].EndPoint.GetV2LocPos().x;//终止点x

@@ -127,7 +127,7 @@ public class TheArea : MonoBehaviour
 
     public void DrawScale()
     {
-        List<TheWallInfo2> scaleInfos = Calculator.GetRules(AreaWalls);
+        List<TheWallRuleInfo> scaleInfos = Calculator.GetRules(AreaWalls);
 
         for (int i = 0; i < scaleInfos.Count; i++)
         {

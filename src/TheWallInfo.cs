@@ -16,7 +16,7 @@ public class TheWallInfo : MonoBehaviour
 	public string WeighInfo = string.Empty;
 }
 
-public class TheWallInfo2
+public class TheWallRuleInfo
 {
 	public Vector2 startpoint;
 	public Vector2 endpoint;
