@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 10-13: dragging rooms and the view, editing a room's walls, doors and windows, moving and splitting walls.</summary>
+/// <summary>Dragging rooms and the view, editing a room's walls, doors and windows, moving and splitting walls.</summary>
 public class EditJobTests
 {
     static string P(float x, float z) { return string.Format(CultureInfo.InvariantCulture, "({0:0.##},{1:0.##})", x, z).Replace("-0,", "0,").Replace(",-0)", ",0)"); }

@@ -8,7 +8,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 7-9, 14-16, 22, 23, 25, 26: rooms added, measured, edited and viewed.</summary>
+/// <summary>Rooms added, measured, edited and viewed.</summary>
 public class RoomJobTests : IDisposable
 {
     /// <summary>The Bluetooth statics back as at a first start, before and after each test.</summary>
