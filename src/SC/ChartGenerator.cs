@@ -103,19 +103,19 @@ namespace SC
 			// Shoelace sum over consecutive points plus the closing edge back to points[0]. A unit
 			// square gives 1, with the sign set by winding.
 			int index = 0;
-			float num2 = 0f;
+			float twiceArea = 0f;
 			while (index < (points.Count - 1))
 			{
 				Point point = (Point)points[index];
 				Point point2 = (Point)points[index + 1];
-				num2 += (point.x - point2.x) * (point.y + point2.y);
+				twiceArea += (point.x - point2.x) * (point.y + point2.y);
 				index++;
 			}
 			// Needs at least one point, or this index throws.
 			Point point3 = (Point)points[index];
 			Point point4 = (Point)points[0];
-			num2 += (point3.x - point4.x) * (point3.y + point4.y);
-			return (num2 / 2f);
+			twiceArea += (point3.x - point4.x) * (point3.y + point4.y);
+			return (twiceArea / 2f);
 		}
 
 		/// <summary>
@@ -132,9 +132,9 @@ namespace SC
 			{
 				points.Add(point);
 			}
-			float num = 0f;
-			float num2 = 0f;
-			float num3 = 0f;
+			float twiceArea = 0f;
+			float xSum = 0f;
+			float ySum = 0f;
 			int count = points.Count;
 			int index = 0;
 			// i trails index by one and starts at the last point, so every edge including the
@@ -144,15 +144,15 @@ namespace SC
 			{
 				Point point3 = (Point)points[index];
 				Point point4 = (Point)points[i];
-				float num6 = (point3.x * point4.y) - (point4.x * point3.y);
-				num += num6;
-				num2 += (point3.x + point4.x) * num6;
-				num3 += (point3.y + point4.y) * num6;
+				float cross = (point3.x * point4.y) - (point4.x * point3.y);
+				twiceArea += cross;
+				xSum += (point3.x + point4.x) * cross;
+				ySum += (point3.y + point4.y) * cross;
 				i = index++;
 			}
 			// Three times the doubled signed area; a zero-area polygon divides by zero here.
-			float num7 = num * 3f;
-			return new Point(num2 / num7, num3 / num7);
+			float sixArea = twiceArea * 3f;
+			return new Point(xSum / sixArea, ySum / sixArea);
 		}
 		
 		/// <summary>
@@ -163,64 +163,64 @@ namespace SC
 		/// <param name="point">point.</param>
 		public static bool isInside(ArrayList points, Point point)
 		{
-			int i = 0;
-			float fPoint3x = ((Point)points[points.Count - 1]).x;
-			float fPoint3y = ((Point)points[points.Count - 1]).y;
-			float num3;
-			float num4;
+			int crossings = 0;
+			float prevX = ((Point)points[points.Count - 1]).x;
+			float prevY = ((Point)points[points.Count - 1]).y;
+			float curX;
+			float curY;
 			// Even-odd ray test: each edge the horizontal ray crosses flips the parity, and
 			// horizontal edges are skipped.
-			for (int j = 0;j < points.Count; fPoint3x = num3, fPoint3y = num4, j++)
+			for (int j = 0;j < points.Count; prevX = curX, prevY = curY, j++)
 			{
-				num3 = ((Point)points[j]).x;
-				num4 = ((Point)points[j]).y;
-				if (num4 != fPoint3y)
+				curX = ((Point)points[j]).x;
+				curY = ((Point)points[j]).y;
+				if (curY != prevY)
 				{
-					float num5;
-					if (num3 < fPoint3x)
+					float minX;
+					if (curX < prevX)
 					{
-						if (point.x >= fPoint3x) 
+						if (point.x >= prevX) 
 							continue;
-						num5 = num3;
+						minX = curX;
 					}
 					else
 					{
-						if (point.x >= num3) 
+						if (point.x >= curX) 
 							continue;
-						num5 = fPoint3x;
+						minX = prevX;
 					}
-					double num6;
-					double num7;
-					if (num4 < fPoint3y)
+					double dx;
+					double dy;
+					if (curY < prevY)
 					{
-						if ((point.y < num4) || (point.y >= fPoint3y)) 
+						if ((point.y < curY) || (point.y >= prevY)) 
 							continue;
-						if (point.x < num5) 
+						if (point.x < minX) 
 						{
-							i++;
+							crossings++;
 							continue;
 						}
-						num6 = point.x - num3;
-						num7 = point.y - num4;
+						dx = point.x - curX;
+						dy = point.y - curY;
 					}
 					else
 					{
-						if ((point.y < fPoint3y) || (point.y >= num4)) 
+						if ((point.y < prevY) || (point.y >= curY)) 
 							continue;
-						if (point.x < num5)
+						if (point.x < minX)
 						{
-							i++;
+							crossings++;
 							continue;
 						}
-						num6 = point.x - fPoint3x;
-						num7 = point.y - fPoint3y;
+						dx = point.x - prevX;
+						dy = point.y - prevY;
 					}
-					if (num6 < ((num7 / ((float)(fPoint3y - num4))) * (fPoint3x - num3))) i++;
+					if (dx < ((dy / (prevY - curY)) * (prevX - curX))) crossings++;
 				}
 			}
 
 			// An odd crossing count means inside.
-			return ((i & 1) != 0);
+			return ((crossings & 1) != 0);
 		}
 		
 		/// <summary>
@@ -271,7 +271,7 @@ namespace SC
 				((Line)path.lines[path.lines.Count - 1]).startPoint = point;
 				((Line)path.lines[path.lines.Count - 1]).endPoint = path.starPoint;
 				// Point is the same object already stored here, so this store changes nothing.
-				path.points[path.points.Count - 2] = (Point)point;
+				path.points[path.points.Count - 2] = point;
 				list.Add(path);
             }
 
@@ -296,11 +296,11 @@ namespace SC
 				return -10;
 			}
 			// Shapes with area at or below 0.1 are rejected.
-			if ((float)ChartGenerator.calcArea(path.points) <= ChartGenerator.EVALUATE_FINAL_MIN_AREA)
+			if (ChartGenerator.calcArea(path.points) <= ChartGenerator.EVALUATE_FINAL_MIN_AREA)
 			{
 				return -10;
 			}
-			int num3 = 0;
+			int turnBalance = 0;
 			for (int j = 0; j < stack.Count; j++)
 			{
 				Vector vector2 = (Vector)stack[j];
@@ -308,14 +308,14 @@ namespace SC
 				// Left turns count -1 and right turns +1; more lefts than rights is rejected.
 				if ("l"== (vector2.lor))
 				{
-					num3--;
+					turnBalance--;
 				}
 				else if ("r"== (vector2.lor))
 				{
-					num3++;
+					turnBalance++;
 				}
 			}
-			if (num3 < 0)
+			if (turnBalance < 0)
 			{
 				return -10;
 			}
@@ -363,29 +363,29 @@ namespace SC
 			{
 				return -10;
 			}
-			string s_NULLFlag = string.Empty;
-			int num2 = 0;
-			int num3 = 0;
+			string lastLor = string.Empty;
+			int sameDirCount = 0;
+			int notSameDirCount = 0;
 			for (int k = 0; k < stack.Count; k++)
 			{
 				Vector vector2 = (Vector)stack[k];
 				// Counts runs of equal and alternating turns; more than 6 of either in a row
 				// rejects.
-				if (s_NULLFlag.Equals(vector2.lor))
+				if (lastLor.Equals(vector2.lor))
 				{
-					num2++;
-					num3 = 0;
+					sameDirCount++;
+					notSameDirCount = 0;
 				}
 				else
 				{
-					num2 = 0;
-					num3++;
+					sameDirCount = 0;
+					notSameDirCount++;
 				}
-				if ((num2 > ChartGenerator.EVALUATE_SAME_DIR) || (num3 > ChartGenerator.EVALUATE_NOT_SAME_DIR))
+				if ((sameDirCount > ChartGenerator.EVALUATE_SAME_DIR) || (notSameDirCount > ChartGenerator.EVALUATE_NOT_SAME_DIR))
 				{
 					return -10;
 				}
-				s_NULLFlag = vector2.lor;
+				lastLor = vector2.lor;
 			}
 
 			return 1;
@@ -417,13 +417,13 @@ namespace SC
 			}
 			else
 			{
-				float[] objArray = new float[lengths.Length - 1];
-				Array.ConstrainedCopy(lengths, 1, objArray, 0, lengths.Length - 1);
-				gen("l", objArray);
+				float[] restLengths = new float[lengths.Length - 1];
+				Array.ConstrainedCopy(lengths, 1, restLengths, 0, lengths.Length - 1);
+				gen("l", restLengths);
 				// A right turn is never tried when only one length remains.
-				if (objArray.Length > 1)
+				if (restLengths.Length > 1)
 				{
-					gen("r", objArray);
+					gen("r", restLengths);
 				}
 				stack.RemoveAt(stack.Count - 1);
 			}
@@ -526,7 +526,7 @@ namespace SC
 		{
 			x1 -= x2;
 			y1 -= y2;
-			return (float)System.Math.Sqrt((double)((x1 * x1) + (y1 * y1)));
+			return (float)System.Math.Sqrt((x1 * x1) + (y1 * y1));
 		}
 		
 		/// <summary>
@@ -581,22 +581,22 @@ namespace SC
 			py -= y1;
 			// Cross product sign gives the side. When collinear, the dot products give -1 before
 			// p1, 1 past p2 and 0 on the segment.
-			float num = (px * y2) - (py * x2);
-			if (num == 0)
+			float ccw = (px * y2) - (py * x2);
+			if (ccw == 0)
 			{
-				num = (px * x2) + (py * y2);
-				if (num > 0)
+				ccw = (px * x2) + (py * y2);
+				if (ccw > 0)
 				{
 					px -= x2;
 					py -= y2;
-					num = (px * x2) + (py * y2);
-					if (num < 0)
+					ccw = (px * x2) + (py * y2);
+					if (ccw < 0)
 					{
-						num = 0f;
+						ccw = 0f;
 					}
 				}
 			}
-			return ((num < 0) ? -1 : ((num > 0) ? 1 : 0));
+			return ((ccw < 0) ? -1 : ((ccw > 0) ? 1 : 0));
 		}
 		
 		/// <summary>
