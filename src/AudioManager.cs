@@ -18,12 +18,12 @@ public class AudioManager : MonoBehaviour
         // Resources/Audio throws an invalid cast here.
         foreach (AudioClip loadedClip in audioObjs)
         {
-            string b = loadedClip.name.ToLower().Trim();//object name to lower case and strip leading and trailing whitespace
+            string clipName = loadedClip.name.ToLower().Trim();//object name to lower case and strip leading and trailing whitespace
             // Names are lowercased and trimmed before use as keys; the first clip wins when two
             // names collide after that, and later ones are skipped.
-            if (!audioClipsWithName.ContainsKey(b))
+            if (!audioClipsWithName.ContainsKey(clipName))
             {
-                audioClipsWithName.Add(b, loadedClip);
+                audioClipsWithName.Add(clipName, loadedClip);
             }
         }
     }

@@ -304,15 +304,15 @@ public class BluetoothManager : MonoBehaviour
         }, (address, characteristic, bytesData) =>
         {
             _targetDeviceAddress = address;
-            string a = BytesToString(bytesData);
+            string received = BytesToString(bytesData);
 
-            Debug.Log(string.Format("BTLog~~ address: {0}, characteristic: {1}, data: {2}", address, characteristic, a));
+            Debug.Log(string.Format("BTLog~~ address: {0}, characteristic: {1}, data: {2}", address, characteristic, received));
             if (handlerOfBtValue != null)
             {
                 // The payload is expected to carry 5 leading and 4 trailing characters around the
                 // number; e.g. a 13-character message yields the 4 characters from index 5.
                 // Messages shorter than 9 characters throw here.
-                string aa = a.Substring(5, (a.Length) - 5 - 4);
+                string valueText = received.Substring(5, (received.Length) - 5 - 4);
 
                 DateTime now = System.DateTime.Now;
                 //2s interval
@@ -320,7 +320,7 @@ public class BluetoothManager : MonoBehaviour
                 {
                     // The device sends a dot decimal, read whatever the phone's culture; the result is
                     // rounded to 2 decimals with halves away from zero, e.g. 1.235 becomes 1.24.
-                    handlerOfBtValue((float)Math.Round(double.Parse(aa, CultureInfo.InvariantCulture), 2, MidpointRounding.AwayFromZero));
+                    handlerOfBtValue((float)Math.Round(double.Parse(valueText, CultureInfo.InvariantCulture), 2, MidpointRounding.AwayFromZero));
                     _lastMeasureTime = now;
                 }
             }
