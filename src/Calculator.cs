@@ -261,7 +261,7 @@ public class Calculator : MonoBehaviour {
         float opp_b = 0;
         float opp_two_k = 0;
         float opp_two_b = 0;
-        float _temp_k = 0;
+        float _temp_b = 0;
         if (_k1_1x_s == _k1_2x_e) {//竖线
             bef_k = _k1_1x_s;
             bef_b = shuxian;
@@ -730,17 +730,17 @@ public class Calculator : MonoBehaviour {
         else {
             // This is the intercept of the line through touch that is parallel to the wall. For
             // example, slope 1 through (3,1) gives 1 - 3 = -2, so the line is y = x - 2.
-            _temp_k = _filiy - opp_k * _filix;
+            _temp_b = _filiy - opp_k * _filix;
             if (bef_k == shuxian) {
-                _tempfinally_1.x = (bef_b - _temp_k) / opp_k;
+                _tempfinally_1.x = (bef_b - _temp_b) / opp_k;
                 _tempfinally_1.y = bef_b;
             }
             else if (bef_b == shuxian) {
                 _tempfinally_1.x = bef_k;
-                _tempfinally_1.y = opp_k * bef_k + _temp_k;
+                _tempfinally_1.y = opp_k * bef_k + _temp_b;
             }
             else {
-                _tempfinally_1.x = (bef_b - _temp_k) / (opp_k - bef_k);
+                _tempfinally_1.x = (bef_b - _temp_b) / (opp_k - bef_k);
                 _tempfinally_1.y = bef_k * _tempfinally_1.x + bef_b;
             }
         }
@@ -759,17 +759,17 @@ public class Calculator : MonoBehaviour {
             _tempfinally_2.y = point_filix.y;
         }
         else {
-            _temp_k = _filiy - opp_k * _filix;
+            _temp_b = _filiy - opp_k * _filix;
             if (opp_two_k == shuxian) {
-                _tempfinally_2.x = (opp_two_b - _temp_k) / opp_k;
+                _tempfinally_2.x = (opp_two_b - _temp_b) / opp_k;
                 _tempfinally_2.y = opp_two_b;
             }
             else if (opp_two_b == shuxian) {
                 _tempfinally_2.x = opp_two_k;
-                _tempfinally_2.y = opp_k * opp_two_k + _temp_k;
+                _tempfinally_2.y = opp_k * opp_two_k + _temp_b;
             }
             else {
-                _tempfinally_2.x = (opp_two_b - _temp_k) / (opp_k - opp_two_k);
+                _tempfinally_2.x = (opp_two_b - _temp_b) / (opp_k - opp_two_k);
                 _tempfinally_2.y = opp_two_k * _tempfinally_2.x + opp_two_b;
             }
         }
@@ -906,8 +906,7 @@ public class Calculator : MonoBehaviour {
         else {
             // A real wall is moved through GetOneLine, which may return more points than it was
             // given.
-            List<Vector2> _temp_pointlist = GetOneLine(points, one, two, touch);
-            reslist = _temp_pointlist;
+            reslist = GetOneLine(points, one, two, touch);
             point_new_g = reslist;
         }
         return reslist;
@@ -1262,8 +1261,7 @@ public class Calculator : MonoBehaviour {
     private float SetAngle(LineRenderer TheWall) {
         // This is the yaw, in degrees, of the segment from point 0 to point 1 in the XZ plane, in
         // the range -180 to 180.
-        float angle = Mathf.Atan2(TheWall.GetPosition(1).z - TheWall.GetPosition(0).z, TheWall.GetPosition(1).x - TheWall.GetPosition(0).x) * 180 / Mathf.PI;
-        return angle;
+        return Mathf.Atan2(TheWall.GetPosition(1).z - TheWall.GetPosition(0).z, TheWall.GetPosition(1).x - TheWall.GetPosition(0).x) * 180 / Mathf.PI;
     }
     #endregion
 }

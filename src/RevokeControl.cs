@@ -67,17 +67,17 @@ public class RevokeControl : MonoBehaviour {
         TheWall OtherWall;
         string InfoData = string.Empty;
         GameObject Thething = null;
-        for (int AreaLength = 0; AreaLength < Target.AreaWalls.Count; AreaLength++)
+        for (int WallIndex = 0; WallIndex < Target.AreaWalls.Count; WallIndex++)
         {
-            OtherWall = Target.AreaWalls[AreaLength];
+            OtherWall = Target.AreaWalls[WallIndex];
             // Each wall entry starts IsCross|RoundLong|RoundIsOut. AnalyeOneWall reads them back
             // by position (0, 1, 2), so this order must not change.
             InfoData = OtherWall.IsCross + "|" + OtherWall.RoundLong + "|" + OtherWall.RoundIsOut;
             if (OtherWall.ThingsList.Count > 0)
             {
-                for (int ThingCount = 0; ThingCount < OtherWall.ThingsList.Count; ThingCount++)
+                for (int ThingIndex = 0; ThingIndex < OtherWall.ThingsList.Count; ThingIndex++)
                 {
-                    Thething = OtherWall.ThingsList[ThingCount].gameObject;
+                    Thething = OtherWall.ThingsList[ThingIndex].gameObject;
                     // Appends name, world position "x,y,z", Y rotation, material name, width and
                     // the two line end points, all joined by "|". Any "|" inside a name shifts
                     // every later field. Numbers are written and parsed with the current culture,

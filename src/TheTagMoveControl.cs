@@ -28,16 +28,16 @@ public class TheTagMoveControl : MonoBehaviour
         TheKneePoint.transform.parent = wall.transform.parent;
         Vector2 StartPos = wall.StartPoint.GetV2Pos();
         Vector2 EndPos = wall.EndPoint.GetV2Pos();
-        LineRenderer TT = wall.transform.GetComponent<LineRenderer>();
+        LineRenderer TheWT = wall.transform.GetComponent<LineRenderer>();
         //设置范围
-        if (Mathf.Abs(TT.GetPosition(0).x - TT.GetPosition(1).x) < 0.1f)
+        if (Mathf.Abs(TheWT.GetPosition(0).x - TheWT.GetPosition(1).x) < 0.1f)
         {
             float TS = Mathf.Min(wall.StartPoint.GetWorldPos().z, wall.EndPoint.GetWorldPos().z);
-            float EA = Mathf.Max(wall.StartPoint.GetWorldPos().z, wall.EndPoint.GetWorldPos().z);
+            float TE = Mathf.Max(wall.StartPoint.GetWorldPos().z, wall.EndPoint.GetWorldPos().z);
 
-            if (Pos.z > EA)
+            if (Pos.z > TE)
             {
-                Pos.z = EA - 0.5f;
+                Pos.z = TE - 0.5f;
             }
             if (Pos.z < TS)
             {
@@ -45,13 +45,13 @@ public class TheTagMoveControl : MonoBehaviour
             }
             TheKneePoint.transform.position = new Vector3(StartPos.x, 3.5f, Pos.z);
         }
-        else if (Mathf.Abs(TT.GetPosition(0).z - TT.GetPosition(1).z) < 0.1f)
+        else if (Mathf.Abs(TheWT.GetPosition(0).z - TheWT.GetPosition(1).z) < 0.1f)
         {
             float TS = Mathf.Min(wall.StartPoint.GetWorldPos().x, wall.EndPoint.GetWorldPos().x);
-            float EA = Mathf.Max(wall.StartPoint.GetWorldPos().x, wall.EndPoint.GetWorldPos().x);
-            if (Pos.x > EA)
+            float TE = Mathf.Max(wall.StartPoint.GetWorldPos().x, wall.EndPoint.GetWorldPos().x);
+            if (Pos.x > TE)
             {
-                Pos.x = EA - 0.5f;
+                Pos.x = TE - 0.5f;
             }
             if (Pos.x < TS)
             {
@@ -143,8 +143,7 @@ public class TheTagMoveControl : MonoBehaviour
     }
     private float SetAngle(LineRenderer TheWall)
     {
-        float TheAngle = Mathf.Atan2((TheWall.GetPosition(1).z - TheWall.GetPosition(0).z), (TheWall.GetPosition(1).x - TheWall.GetPosition(0).x)) * 180f / Mathf.PI;
-        return TheAngle;
+        return Mathf.Atan2((TheWall.GetPosition(1).z - TheWall.GetPosition(0).z), (TheWall.GetPosition(1).x - TheWall.GetPosition(0).x)) * 180f / Mathf.PI;
     }
     // 选择房间后操作位置
     public void ShowHideTag(TheArea TargArea, bool Cactive, bool Pactive)
