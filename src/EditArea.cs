@@ -481,8 +481,7 @@ public class EditArea : MonoBehaviour
 
     float SetAngle(LineRenderer TheWall)
     {
-        float TheAngle = Mathf.Atan2(TheWall.GetPosition(1).z - TheWall.GetPosition(0).z, TheWall.GetPosition(1).x - TheWall.GetPosition(0).x) / Mathf.PI * 180;
-        return TheAngle;
+        return Mathf.Atan2(TheWall.GetPosition(1).z - TheWall.GetPosition(0).z, TheWall.GetPosition(1).x - TheWall.GetPosition(0).x) / Mathf.PI * 180;
     }
 
     public void DeleteThing()

@@ -276,7 +276,7 @@ public class PlanController : MonoBehaviour
     }
 
     public void AddArea(string TheCodes, string TheName) {
-        AreasList.Add(((GameObject)Instantiate(EgArea.gameObject)).GetComponent<TheArea>());
+        AreasList.Add(Instantiate(EgArea.gameObject).GetComponent<TheArea>());
         AreasList[AreasList.Count-1].gameObject.SetActive(true);
         AreasList[AreasList.Count-1].transform.parent = transform;
         AreasList[AreasList.Count-1].ToInit(TheCodes, TheName);
@@ -418,8 +418,7 @@ public class PlanController : MonoBehaviour
         // SavedPlanData is kept as the last uploaded serialization; BackToMain compares against it
         // to detect unsaved edits.
         SavedPlanData = PlanSL.ToSavePlan(this);
-        UploadChartDataResult sentResult = null;
-        sentResult = WebService.uploadChart(
+        UploadChartDataResult sentResult = WebService.uploadChart(
             ChartId, UserId,
             ChartName, ChartMemo,
             GetAreaSum() + "",

@@ -205,8 +205,8 @@ public class TheArea : MonoBehaviour
 		}
 		AreaNameMesh.text = TheName;
 		//这里要计算一下区域中心坐标
-		SC.Point TheArea = SC.ChartGenerator.getCentroid(GetAreaLocalPoints());
-		AreaNameMesh.transform.localPosition = new Vector3(TheArea.x,0.3f,TheArea.y+0.15f);
+		SC.Point PointCenter = SC.ChartGenerator.getCentroid(GetAreaLocalPoints());
+		AreaNameMesh.transform.localPosition = new Vector3(PointCenter.x,0.3f,PointCenter.y+0.15f);
 	}
 
 	void ReadAreaCodes(string TheCodes) {
@@ -497,8 +497,7 @@ public class TheArea : MonoBehaviour
 		
         // The polygon area may come out negative depending on winding order, so its absolute value
         // is taken.
-        float TheAreaSize = Mathf.Abs(SC.ChartGenerator.calcArea(GetAreaPoints()));
-		return TheAreaSize;
+        return Mathf.Abs(SC.ChartGenerator.calcArea(GetAreaPoints()));
     }
 	public void ViewAreaSize(float TheAreaSize) {
 		if (!AreaSizeMesh) {
