@@ -96,10 +96,10 @@ public class ChartListPanel : MonoBehaviour
         // otherwise the whole text is shown as is.
         if (!TheCharts.succeed)
         {
-            string[] data = TheCharts.msg.Split('|');
-            if (data.Length > 1)
+            string[] msgParts = TheCharts.msg.Split('|');
+            if (msgParts.Length > 1)
             {
-                NoticePanel.TheNoticeP.StartToNotice(data[0], data[1]);
+                NoticePanel.TheNoticeP.StartToNotice(msgParts[0], msgParts[1]);
             }
             else
             {
@@ -111,7 +111,7 @@ public class ChartListPanel : MonoBehaviour
         }
         NowPageCharts = TheCharts;
 
-        string[] name;
+        string[] nameParts;
         string tempname = string.Empty;
 
         for (int i = 0; i < ChartLists.Count; i++)
@@ -124,10 +124,10 @@ public class ChartListPanel : MonoBehaviour
                 // instead of being cut short; only the text around the first "(" is kept.
                 if (tempname.Contains("户型一 ("))
                 {
-                    name = tempname.Split('(');
+                    nameParts = tempname.Split('(');
                     ChartNames[i].width = 250;
                     ChartNames[i].height = 120;
-                    ChartNames[i].text = name[0] + "\n(" + name[1];
+                    ChartNames[i].text = nameParts[0] + "\n(" + nameParts[1];
                 }
                 else
                 {
@@ -254,10 +254,10 @@ public class ChartListPanel : MonoBehaviour
         // ChooseNum indexes the data from the page that was loaded when deletion started, since
         // NowPageCharts is not reloaded before this point.
         RemoveChartResult TheDelete = WebService.removeChart(NowPageCharts.data[ChooseNum].chartId);
-        string[] temp = TheDelete.msg.Split('|');
-        if (temp.Length > 1)
+        string[] msgParts = TheDelete.msg.Split('|');
+        if (msgParts.Length > 1)
         {
-            NoticePanel.TheNoticeP.StartToNotice(temp[0], temp[1]);
+            NoticePanel.TheNoticeP.StartToNotice(msgParts[0], msgParts[1]);
         }
         else
         {

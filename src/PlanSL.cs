@@ -15,7 +15,7 @@ public class PlanSL : MonoBehaviour
 		PlanJson TheGetPlanJson = new PlanJson (TheJson);
 		for (int i = 0; i < TheGetPlanJson.AreasList.Count; i++) {
 			AreaJson TheAreaJson = new AreaJson (TheGetPlanJson.AreasList [i]);
-			TheArea ClonedArea = (Instantiate (ThePlan.EgArea.gameObject) as GameObject).GetComponent<TheArea> ();
+			TheArea ClonedArea = Instantiate (ThePlan.EgArea.gameObject).GetComponent<TheArea> ();
 			ClonedArea.gameObject.SetActive (true);
 			ClonedArea.transform.parent = ThePlan.transform;
 			ClonedArea.transform.localPosition = TheAreaJson.AreaPos;
@@ -23,7 +23,7 @@ public class PlanSL : MonoBehaviour
 			ClonedArea.LocalCenterPos = TheAreaJson.LocalCenterPos;
 			for (int j = 0; j < TheAreaJson.CenterPoints.Count; j++) {
 				PointJson ThePointJson = new PointJson (TheAreaJson.CenterPoints [j]);
-				ThePoint ClonedPoint = (Instantiate (ThePlan.EgPoint.gameObject) as GameObject).GetComponent<ThePoint> ();
+				ThePoint ClonedPoint = Instantiate (ThePlan.EgPoint.gameObject).GetComponent<ThePoint> ();
 				ClonedPoint.gameObject.SetActive (true);
 				ClonedPoint.transform.parent = ClonedArea.transform;
 				ClonedPoint.ToInit (new Vector2 (ThePointJson.PointPos.x, ThePointJson.PointPos.z), ThePlan.WallWidth, 0);
@@ -31,7 +31,7 @@ public class PlanSL : MonoBehaviour
 			}
 			for (int j = 0; j < TheAreaJson.AreaWalls.Count; j++) {
 				WallJson TheWallJson = new WallJson (TheAreaJson.AreaWalls [j]);
-				TheWall ClonedWall = (Instantiate (ThePlan.EgWall.gameObject) as GameObject).GetComponent<TheWall> ();
+				TheWall ClonedWall = Instantiate (ThePlan.EgWall.gameObject).GetComponent<TheWall> ();
 				ClonedWall.gameObject.SetActive (true);
 				ClonedWall.transform.parent = ClonedArea.transform;
 				ClonedWall.transform.localPosition = Vector3.zero;
@@ -50,7 +50,7 @@ public class PlanSL : MonoBehaviour
 				}
 				ClonedArea.AreaWalls.Add (ClonedWall);
 			}
-			ClonedArea.AreaNameMesh = (Instantiate (ThePlan.EgText.gameObject)as GameObject).GetComponent<TextMesh> ();
+			ClonedArea.AreaNameMesh = Instantiate (ThePlan.EgText.gameObject).GetComponent<TextMesh> ();
 			ClonedArea.AreaNameMesh.gameObject.SetActive (true);
 			ClonedArea.AreaNameMesh.transform.parent = ClonedArea.transform;
 			ClonedArea.AreaNameMesh.text = TheAreaJson.AreaName;

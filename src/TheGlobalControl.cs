@@ -122,12 +122,12 @@ public class TheGlobalControl : MonoBehaviour
         IsUI = false;
         if (WallMenu.alpha == 1f || DoorMenu.alpha == 1f || WindowMenu.alpha == 1f)
         {
-            Ray nut = TheUICamera.ScreenPointToRay(Pos);
-            RaycastHit Huntup;
+            Ray ray = TheUICamera.ScreenPointToRay(Pos);
+            RaycastHit hit;
             GameObject TheOj = null;
-            if (Physics.Raycast(nut, out Huntup))
+            if (Physics.Raycast(ray, out hit))
             {
-                TheOj = Huntup.collider.gameObject;
+                TheOj = hit.collider.gameObject;
                 if (WallMenu.alpha == 1f)
                 {
                     if (TheOj.name == "IsCrossSet" || TheOj.name == "RoundWallSet")

@@ -51,7 +51,6 @@ public class UIController : MonoBehaviour
 		PlanController TheP = PlanController.ThePlan;
 		string TheName = "户型一 (" + System.DateTime.Now.Year + "-" + System.DateTime.Now.Month + "-" + System.DateTime.Now.Day + ")";
 		PlanNameLab.text = TheName;
-		TheName = TheName;
 		TheInput.value = TheName;
 		TheP.ChartName = TheName;
 	}
