@@ -260,17 +260,11 @@ public class SizeView : MonoBehaviour {
 		DrawTheSize ();
 	}
 
-	static Comparison<Vector2> cm;
-	static Comparison<Vector2> cn;
-	static Comparison<Vector2> co;
-	static Comparison<Vector2> cp;
 	/// <summary>
 	/// 排序函数
 	/// </summary>
 	public static int CompareByX(Vector2 V0,Vector2 V1){
-		int result; 
-		result = V0.x.CompareTo(V1.x); 
-		return result; 
+		return V0.x.CompareTo(V1.x); 
 	}
 
 	/// <summary>

@@ -177,9 +177,9 @@ public class TheWall : MonoBehaviour
 			transform.localPosition = new Vector3(transform.localPosition.x, 0, transform.localPosition.z);
 		}
 
-		foreach (var var in ThingsList)
+		foreach (var TheThing in ThingsList)
 		{
-			ToSetThingsPos(var);
+			ToSetThingsPos(TheThing);
 		}
 
 		// Walls using CrossHideMat hide both corner points; any other material shows them again on
@@ -216,8 +216,7 @@ public class TheWall : MonoBehaviour
 	{
 		// Angle of the wall in degrees in the XZ plane, -180..180; a wall along +X gives 0, along
 		// +Z gives 90.
-		float Angle = Mathf.Atan2(TheWall.GetPosition(1).z - TheWall.GetPosition(0).z, TheWall.GetPosition(1).x - TheWall.GetPosition(0).x) * 180 / Mathf.PI;
-		return Angle;
+		return Mathf.Atan2(TheWall.GetPosition(1).z - TheWall.GetPosition(0).z, TheWall.GetPosition(1).x - TheWall.GetPosition(0).x) * 180 / Mathf.PI;
 	}
 
 	#region     +_+_+_+_+_+_+_+_+_+_+_+_+___门窗安装_____+_+_+_+_+_+_+_+_+_+_+_
@@ -496,24 +495,24 @@ public class TheWall : MonoBehaviour
 	/// </summary>
 	public void AddWindow0ForSencod(Vector3 Wind0Pos, float Wind0Width = 0.7f, List<Vector3> Pos = null)
 	{
-		LineRenderer NewDoor = UnityEngine.Object.Instantiate(PlanController.ThePlan.EgWindow0.gameObject).GetComponent<LineRenderer>();
-		NewDoor.name = "Window0";
-		NewDoor.transform.parent = transform;
-		NewDoor.gameObject.SetActive(true);
-		NewDoor.transform.position = Wind0Pos;
-		NewDoor.widthMultiplier = Wind0Width;
+		LineRenderer NewWindow = UnityEngine.Object.Instantiate(PlanController.ThePlan.EgWindow0.gameObject).GetComponent<LineRenderer>();
+		NewWindow.name = "Window0";
+		NewWindow.transform.parent = transform;
+		NewWindow.gameObject.SetActive(true);
+		NewWindow.transform.position = Wind0Pos;
+		NewWindow.widthMultiplier = Wind0Width;
 		if (Pos != null)
 		{
-			NewDoor.SetPosition(0, Pos[0]);
-			NewDoor.SetPosition(1, Pos[1]);
+			NewWindow.SetPosition(0, Pos[0]);
+			NewWindow.SetPosition(1, Pos[1]);
 		}
 		else
 		{
-			NewDoor.SetPosition(0, new Vector3(-PlanController.ThePlan.WallWidth * 0.5f, 0, 0));
-			NewDoor.SetPosition(1, new Vector3(PlanController.ThePlan.WallWidth * 0.5f, 0, 0));
+			NewWindow.SetPosition(0, new Vector3(-PlanController.ThePlan.WallWidth * 0.5f, 0, 0));
+			NewWindow.SetPosition(1, new Vector3(PlanController.ThePlan.WallWidth * 0.5f, 0, 0));
 		}
-		NewDoor.transform.localEulerAngles = new Vector3(0, 90f - SetAngle(TheRenderer), 0);
-		ThingsList.Add(NewDoor);
+		NewWindow.transform.localEulerAngles = new Vector3(0, 90f - SetAngle(TheRenderer), 0);
+		ThingsList.Add(NewWindow);
 	}
 	/// <summary>
 	/// 传入位置角度大小 
