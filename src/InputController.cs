@@ -478,14 +478,14 @@ public class InputController : MonoBehaviour
         string Type="";
         string Fixed="";
         string IsCross="";
-        string isDir="";
+        string RoundLong="";
         string FixedDir="";
         Vector3 Pos=Vector3.zero;
         float Width=0;
         List<Vector3> PosList = new List<Vector3>();
         SplitData=Data.Split('|');   //0 是否是过道.1 弧墙的长度
         IsCross=SplitData[0];
-        isDir=SplitData[1];
+        RoundLong=SplitData[1];
 
         // The length check skips the object loop for strings too short to hold an object record.
         if(Data.Length>11)
@@ -546,11 +546,11 @@ public class InputController : MonoBehaviour
         }
         // Any curve value other than "0" turns the wall back into a curved wall through the area
         // editor before its length is stored.
-        if(isDir!="0")
+        if(RoundLong!="0")
         {
             EditArea.TheAreaControl.TargWall=Wall;
             EditArea.TheAreaControl.SetRoundWall(true);
-        Wall.RoundLong=float.Parse(isDir);
+        Wall.RoundLong=float.Parse(RoundLong);
         }
     }
     void SetPointTarget(){
@@ -639,22 +639,22 @@ public class InputController : MonoBehaviour
 
         for (int i = 0; i < ThePlan.AreasList.Count; i++)
         {//首先判断触点是否在某一个区域范围内
-            ArrayList AA=new ArrayList();
+            ArrayList Polygon=new ArrayList();
             for (int j = 0; j < ThePlan.AreasList[i].AreaWalls.Count; j++)
             {//构建每个区域的数据
                 Vector3 AreaPos=ThePlan.AreasList[i].AreaWalls[j].transform.position;
                 LineRenderer TheLR=ThePlan.AreasList[i].AreaWalls[j].GetComponent<LineRenderer>();
-                AA.Add(new SC.Point(TheLR.GetPosition(0).x+AreaPos.x,TheLR.GetPosition(0).z+AreaPos.z));
+                Polygon.Add(new SC.Point(TheLR.GetPosition(0).x+AreaPos.x,TheLR.GetPosition(0).z+AreaPos.z));
                 // Curved walls add samples at positions 10 to 40 to the polygon. This assumes
                 // their line renderers have at least 41 positions.
                 if(TheLR.numPositions>2){
-                    AA.Add(new SC.Point(TheLR.GetPosition(10).x+AreaPos.x,TheLR.GetPosition(10).z+AreaPos.z));
-                    AA.Add(new SC.Point(TheLR.GetPosition(20).x+AreaPos.x,TheLR.GetPosition(20).z+AreaPos.z));
-                    AA.Add(new SC.Point(TheLR.GetPosition(30).x+AreaPos.x,TheLR.GetPosition(30).z+AreaPos.z));
-                    AA.Add(new SC.Point(TheLR.GetPosition(40).x+AreaPos.x,TheLR.GetPosition(40).z+AreaPos.z));
+                    Polygon.Add(new SC.Point(TheLR.GetPosition(10).x+AreaPos.x,TheLR.GetPosition(10).z+AreaPos.z));
+                    Polygon.Add(new SC.Point(TheLR.GetPosition(20).x+AreaPos.x,TheLR.GetPosition(20).z+AreaPos.z));
+                    Polygon.Add(new SC.Point(TheLR.GetPosition(30).x+AreaPos.x,TheLR.GetPosition(30).z+AreaPos.z));
+                    Polygon.Add(new SC.Point(TheLR.GetPosition(40).x+AreaPos.x,TheLR.GetPosition(40).z+AreaPos.z));
                 }
             }
-            if(SC.ChartGenerator.isInside(AA,new SC.Point(InputPos.x,InputPos.z))){
+            if(SC.ChartGenerator.isInside(Polygon,new SC.Point(InputPos.x,InputPos.z))){
                 TheDis= Vector3.Distance(new Vector3(InputPos.x,0,InputPos.z),new Vector3((ThePlan.AreasList[i].MinX()+ThePlan.AreasList[i].MaxX())*0.5f,0,(ThePlan.AreasList[i].MinY()+ThePlan.AreasList[i].MaxY())*0.5f));
                if(InputDistance>TheDis){
                    InputDistance=TheDis;
@@ -743,9 +743,9 @@ public class InputController : MonoBehaviour
         float MaxX=0;
         float MinZ=0;
         float MaxZ=0;
-        foreach (TheWall i in InArea.AreaWalls)
+        foreach (TheWall Wall in InArea.AreaWalls)
         {
-            foreach (LineRenderer item in i.ThingsList)
+            foreach (LineRenderer item in Wall.ThingsList)
             {
                 if(item.name=="Door0"){
                     if(item.gameObject.activeSelf){
@@ -801,9 +801,9 @@ public class InputController : MonoBehaviour
         float MaxX=0;
         float MinZ=0;
         float MaxZ=0;
-        foreach (TheWall i in InArea.AreaWalls)
+        foreach (TheWall Wall in InArea.AreaWalls)
         {
-            foreach (LineRenderer item in i.ThingsList)
+            foreach (LineRenderer item in Wall.ThingsList)
             {
                 if(item.name=="Door1"){
                     if(item.gameObject.activeSelf){
@@ -848,9 +848,9 @@ public class InputController : MonoBehaviour
         float MaxX=0;
         float MinZ=0;
         float MaxZ=0;
-        foreach (TheWall i in InArea.AreaWalls)
+        foreach (TheWall Wall in InArea.AreaWalls)
         {
-            foreach (LineRenderer item in i.ThingsList)
+            foreach (LineRenderer item in Wall.ThingsList)
             {
                 if(item.name=="Window0"){
                     if(item.gameObject.activeSelf){
@@ -1146,20 +1146,20 @@ public class InputController : MonoBehaviour
     /// </summary>
     public void DragCamera(Vector3 CameraOffSet){
         float MaxMoveValueX=WorldCamera.transform.localPosition.x-CameraOffSet.x;
-        float MaxMoveValueX2=WorldCamera.transform.localPosition.z-CameraOffSet.z;
+        float MaxMoveValueZ=WorldCamera.transform.localPosition.z-CameraOffSet.z;
         if(MaxMoveValueX>MaxCameraOffset){
             MaxMoveValueX=MaxCameraOffset;
         }
         if(MaxMoveValueX<-MaxCameraOffset){
             MaxMoveValueX=-MaxCameraOffset;
         }
-        if(MaxMoveValueX2>MaxCameraOffset){
-            MaxMoveValueX2=MaxCameraOffset;
+        if(MaxMoveValueZ>MaxCameraOffset){
+            MaxMoveValueZ=MaxCameraOffset;
         }
-        if(MaxMoveValueX2<-MaxCameraOffset){
-            MaxMoveValueX2=-MaxCameraOffset;
+        if(MaxMoveValueZ<-MaxCameraOffset){
+            MaxMoveValueZ=-MaxCameraOffset;
         }
-        WorldCamera.transform.localPosition=new Vector3(MaxMoveValueX,WorldCamera.transform.localPosition.y,MaxMoveValueX2);
+        WorldCamera.transform.localPosition=new Vector3(MaxMoveValueX,WorldCamera.transform.localPosition.y,MaxMoveValueZ);
     }
 
     /// <summary>
