@@ -57,41 +57,41 @@ namespace SC
 		{
 			// Kept on the instance only; calc receives the same array as an argument.
 			this.lengths = lengths;
-			ArrayList arr = new ArrayList();
-			ArrayList list2 = calc(lengths);
-			for (int i = 0; i < list2.Count; i++)
+			ArrayList outlines = new ArrayList();
+			ArrayList paths = calc(lengths);
+			for (int i = 0; i < paths.Count; i++)
 			{
-				Path path = (Path)list2[i];
-				ArrayList list3 = new ArrayList();
-				arr.Add(list3);
+				Path path = (Path)paths[i];
+				ArrayList outline = new ArrayList();
+				outlines.Add(outline);
 				// Drops the last point, which closes the loop back to the start, so each list
 				// holds the open polygon.
 				for (int j = 0; j < path.points.Count - 1; j++)
 				{
 					Point item = (Point)path.points[j];
-					list3.Add(item);
+					outline.Add(item);
 				}
-				float area = calcArea(list3);
+				float area = calcArea(outline);
 				// The area is appended as a trailing Point(area, 0), so the last element of each
 				// list is not a vertex.
-				list3.Add(new Point(area, 0f));
+				outline.Add(new Point(area, 0f));
 			}
 
 			// Ascending by area, read from that trailing point's x.
-			arr.Sort(new ChartGenerator.PathAreaComparer());
+			outlines.Sort(new ChartGenerator.PathAreaComparer());
 			// With seven or more shapes, the entries at 0 and 5 and at 1 and 6 trade places after
 			// sorting.
-			if (arr.Count > 6) {
-				object tmp = arr[0];
-				arr[0] = arr[5];
-				arr[5] = tmp;
+			if (outlines.Count > 6) {
+				object tmp = outlines[0];
+				outlines[0] = outlines[5];
+				outlines[5] = tmp;
 
-				tmp = arr[1];
-				arr[1] = arr[6];
-				arr[6] = tmp;
+				tmp = outlines[1];
+				outlines[1] = outlines[6];
+				outlines[6] = tmp;
 			} 
 
-			return arr;
+			return outlines;
 		}
 		/// <summary>
 		/// Calcs the area.
@@ -230,7 +230,7 @@ namespace SC
 		/// <param name="lengths">Lengths.</param>
 		private ArrayList calc(float[] lengths)
 		{
-			ArrayList list = new ArrayList();
+			ArrayList paths = new ArrayList();
 			// Fills vectors with every accepted turn sequence of these lengths, first turn left, then
 			// first turn right.
 			vectors.Clear();
@@ -238,11 +238,11 @@ namespace SC
 			gen("r", lengths);
 			for (int i = 0; i < vectors.Count; i++)
 			{
-				ArrayList list2 = (ArrayList)vectors[i];
+				ArrayList turns = (ArrayList)vectors[i];
 				Path path = new Path();
-				for (int j = 0; j < list2.Count; j++)
+				for (int j = 0; j < turns.Count; j++)
 				{
-					Vector vector = (Vector)list2[j];
+					Vector vector = (Vector)turns[j];
 					addPoint(path, vector.len, vector.lor);
 				}
 				// Only the first 33 sequences can become paths.
@@ -272,10 +272,10 @@ namespace SC
 				((Line)path.lines[path.lines.Count - 1]).endPoint = path.starPoint;
 				// Point is the same object already stored here, so this store changes nothing.
 				path.points[path.points.Count - 2] = point;
-				list.Add(path);
+				paths.Add(path);
             }
 
-			return list;
+			return paths;
 		}
 		
 		/// <summary>
